@@ -1,10 +1,8 @@
-using Gpm.Ui;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Lanvabex;
-using UnityEngine.Analytics;
 
 /// <summary>
 /// Draws three distinct upgrade cards per offer, stores the accumulated card_* bonuses and applies

@@ -170,6 +170,8 @@ public class Enemy : MonoBehaviour, IPooledObject {
             gameManager.currentStageGetMoney = gameManager.currentStageGetMoney + (finalGold *
                 (1f + cardManager.card_getGoldIncrease) * (1f + gameManager.towerSkill_getGoldAmountUp) * (1f + UpgradeManager.upgrade_increaseGetGoldAmount));
             gameManager.SetExp(exp);
+            if (box)
+                gameManager.getBoxFromThisStage++;
             gameManager.SetIngameText();
             GameObject deadObject = particleObjectPooler.GetPooledObject(destroyParticleName, transform.position, Quaternion.identity);
             particleObjectPooler.DisableParticleSystem(deadObject, 2f);

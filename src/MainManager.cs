@@ -207,17 +207,17 @@ public class MainManager : MonoBehaviour
 
         for (int i = 0; i < weapons.Length; i++)
         {
-            weapons[i] = CardInfoManager.Instance.weapons[i];
+            weapons[i] = (PlayerWeapon)CardInfoManager.Instance.weapons[i];
         }
         for (int i = 0; i < towers.Length; i++)
         {
-            towers[i] = CardInfoManager.Instance.towers[i];
+            towers[i] = (Tower)CardInfoManager.Instance.towers[i];
         }
     }
 
     public void ResetText()
     {
-        goldText.text = "" + DataManager.Instance.currentGold;
+        goldText.text = DataManager.Instance.currentGold.ToString();
         gemText.text = "" + DataManager.Instance.currentGem;
         // Stages are stored from 0 and shown from 1.
         stageText.text = "LV." + (DataManager.Instance.currentStage + 1);

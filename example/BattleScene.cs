@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class BattleScene
+{
+    public static void Build() { }
+}

@@ -1,0 +1,147 @@
+// Stand-in for the Unity engine: look and sound as plain data (sprites, materials, renderers, particles,
+// audio) and the Animator, whose clips' events the host gives with AddEvent/AddSwitch.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Sprite : Object { public Bounds bounds; }
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Material() { }
+        public Material(Material source) { name = source.name; color = source.color; }
+    }
+    public class Texture2D : Object { }
+
+    public class Renderer : Component
+    {
+        bool isEnabled = true;
+        public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
+        public Material material;
+        public Material sharedMaterial { get { return material; } set { material = value; } }
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+        public bool isVisible { get { return isEnabled && gameObject.activeInHierarchy; } }
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, Size)); } }
+        internal virtual Vector3 Size { get { return Vector3.one; } }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX, flipY;
+        internal override Vector3 Size { get { return sprite != null && sprite.bounds.size != Vector3.zero ? sprite.bounds.size : Vector3.one; } }
+    }
+
+    public class LineRenderer : Renderer
+    {
+        Vector3[] points = new Vector3[0];
+        public bool useWorldSpace = true;
+        public bool loop;
+        public float startWidth, endWidth, widthMultiplier = 1f;
+        public Color startColor = Color.white, endColor = Color.white;
+        public int positionCount { get { return points.Length; } set { Array.Resize(ref points, value); } }
+        public void SetPosition(int index, Vector3 position) { points[index] = position; }
+        public Vector3 GetPosition(int index) { return points[index]; }
+        public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < points.Length; i++) points[i] = positions[i]; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        float shapeRadius = 1f;
+        bool playing;
+        public bool playOnAwake = true;
+        public bool isPlaying { get { return playing && gameObject.activeInHierarchy; } }
+        public void Play() { playing = true; }
+        public void Play(bool withChildren) { playing = true; }
+        public void Stop() { playing = false; }
+        public void Stop(bool withChildren) { playing = false; }
+        public void Clear() { }
+        public void Pause() { playing = false; }
+        void OnEnable() { if (playOnAwake) playing = true; }
+        public ShapeModule shape { get { return new ShapeModule(this); } }
+        public struct ShapeModule
+        {
+            readonly ParticleSystem system;
+            internal ShapeModule(ParticleSystem system) { this.system = system; }
+            public float radius { get { return system.shapeRadius; } set { system.shapeRadius = value; } }
+        }
+    }
+
+    public class AudioClip : Object { public float length = 1f; }
+
+    public class AudioSource : Behaviour
+    {
+        bool playing;
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop, mute, playOnAwake;
+        public bool isPlaying { get { return playing && isActiveAndEnabled; } }
+        public float time;
+        public void Play() { playing = true; if (clip != null) Engine.Played(clip.name); }
+        public void PlayDelayed(float delay) { Play(); }
+        public void Stop() { playing = false; }
+        public void Pause() { playing = false; }
+        public void UnPause() { playing = true; }
+        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
+        public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Engine.Played(c.name); }
+        void OnEnable() { if (playOnAwake && clip != null) Play(); }
+    }
+
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+
+    public class Animator : Behaviour
+    {
+        /// <summary>What a clip would do: on entering (when null) or on a trigger or bool, after a delay, call a method or switch a component.</summary>
+        [Serializable]
+        class ClipEvent { public string when; public float delay; public string method; public Behaviour target; public bool on; }
+
+        readonly List<ClipEvent> events = new List<ClipEvent>();
+        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        public AnimatorUpdateMode updateMode;
+        public float speed = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController;
+
+        public void AddEvent(string when, float delay, string method) { events.Add(new ClipEvent { when = when, delay = delay, method = method }); }
+        public void AddSwitch(string when, float delay, Behaviour target, bool on) { events.Add(new ClipEvent { when = when, delay = delay, target = target, on = on }); }
+
+        void Fire(string when)
+        {
+            if (!isActiveAndEnabled) return;
+            foreach (ClipEvent e in events.ToArray())
+            {
+                if (e.when != when) continue;
+                ClipEvent ev = e;
+                Engine.After(this, ev.delay, updateMode == AnimatorUpdateMode.UnscaledTime, () =>
+                {
+                    if (ev.target != null) ev.target.enabled = ev.on;
+                    else gameObject.SendMessage(ev.method);
+                });
+            }
+        }
+
+        void OnEnable() { parameters.Clear(); Fire(null); }
+        void OnDisable() { Engine.CancelTimers(this); }
+
+        public void SetTrigger(string name) { parameters[name] = true; Fire(name); }
+        public void ResetTrigger(string name) { parameters.Remove(name); }
+        public void SetBool(string name, bool value)
+        {
+            bool was = GetBool(name);
+            parameters[name] = value;
+            if (value && !was) Fire(name);
+        }
+        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
+        public void Play(string stateName) { Fire(stateName); }
+        public void Rebind() { parameters.Clear(); }
+    }
+
+    public class RuntimeAnimatorController : Object { }
+}

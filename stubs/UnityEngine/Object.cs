@@ -1,0 +1,248 @@
+// Stand-in for the Unity engine: Object, GameObject, Component, Behaviour, MonoBehaviour, ScriptableObject.
+// Lifecycle messages are run by Engine (Engine.cs); Instantiate's copying is in Clone.cs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public class Object
+    {
+        string objectName = "";
+        internal bool destroyed;
+        internal bool destroyQueued;
+
+        public virtual string name { get { return objectName; } set { objectName = value; } }
+
+        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = IsNull(a), bn = IsNull(b);
+            if (an || bn) return an && bn;
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        public static implicit operator bool(Object o) { return !IsNull(o); }
+        public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
+        public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
+        public override string ToString() { return name + " (" + GetType().Name + ")"; }
+        public int GetInstanceID() { return GetHashCode(); }
+
+        public static T Instantiate<T>(T original) where T : Object { return Clone.Copy(original, null, false, null, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Clone.Copy(original, parent, false, null, null); }
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return Clone.Copy(original, parent, instantiateInWorldSpace, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Clone.Copy(original, null, false, position, rotation); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return Clone.Copy(original, parent, false, position, rotation); }
+
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.QueueDestroy(obj, t); }
+        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
+        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
+        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target is Component c ? c.gameObject : target as GameObject;
+            if (go != null) go.transform.root.gameObject.keep = true;
+        }
+
+        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
+        }
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool active = true;
+        internal bool template;
+        internal bool keep;
+        internal long order;
+        Transform trans;
+        public string tag = "Untagged";
+        public int layer;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, false) { }
+        public GameObject(string name, params Type[] types) : this(name, false)
+        {
+            foreach (Type t in types) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+        }
+        internal GameObject(string name, bool template)
+        {
+            this.name = name;
+            this.template = template;
+            trans = new RectTransform();
+            trans.gameObject = this;
+            components.Add(trans);
+            if (!template) Engine.Register(this);
+        }
+
+        public Transform transform { get { return trans; } }
+        public GameObject gameObject { get { return this; } }
+        public bool activeSelf { get { return active; } }
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (destroyed) return false;
+                for (Transform t = trans; t != null; t = t.parent) if (!t.gameObject.active || t.gameObject.template) return false;
+                return true;
+            }
+        }
+        internal bool IsTemplate { get { return trans.root.gameObject.template; } }
+
+        public void SetActive(bool value)
+        {
+            if (active == value) return;
+            if (value) { active = true; Engine.Activated(this); }
+            else { Engine.Deactivating(this); active = false; }
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type)) return trans;
+            Component c = (Component)Activator.CreateInstance(type, true);
+            c.gameObject = this;
+            components.Add(c);
+            Engine.ComponentAdded(c);
+            return c;
+        }
+
+        public T GetComponent<T>() { foreach (Component c in components) if (c is T t && !c.destroyed) return t; return default(T); }
+        public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
+        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            List<T> found = new List<T>();
+            Collect(trans, includeInactive, found);
+            return found.ToArray();
+        }
+        static void Collect<T>(Transform t, bool includeInactive, List<T> found)
+        {
+            if (!includeInactive && !t.gameObject.active) return;
+            found.AddRange(t.gameObject.GetComponents<T>());
+            foreach (Transform child in t.children.ToArray()) Collect(child, includeInactive, found);
+        }
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = trans; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
+            return default(T);
+        }
+
+        public bool CompareTag(string t) { return tag == t; }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            foreach (Component c in components.ToArray())
+                if (c is MonoBehaviour && !c.destroyed) Engine.Call(c, methodName, value);
+        }
+
+        public static GameObject Find(string name)
+        {
+            return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+        internal bool awoken, started, enabledCalled;
+
+        public GameObject gameObject { get { return go; } internal set { go = value; } }
+        public Transform transform { get { return go.transform; } }
+        public override string name { get { return go.name; } set { go.name = value; } }
+        public string tag { get { return go.tag; } set { go.tag = value; } }
+        internal virtual bool IsEnabled { get { return true; } }
+
+        public T GetComponent<T>() { return go.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return go.GetComponent(type); }
+        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
+        public bool CompareTag(string t) { return go.tag == t; }
+        public void SendMessage(string methodName) { go.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
+    }
+
+    public class Behaviour : Component
+    {
+        bool isEnabled = true;
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set
+            {
+                if (isEnabled == value) return;
+                isEnabled = value;
+                Engine.EnabledChanged(this);
+            }
+        }
+        internal override bool IsEnabled { get { return isEnabled; } }
+        public bool isActiveAndEnabled { get { return isEnabled && go.activeInHierarchy; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Engine.Call(this, methodName, null)); }
+        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
+        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.Holds(routine)); }
+        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.method == methodName); }
+        public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
+        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+        public static void print(object message) { Debug.Log(message); }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { T so = (T)Activator.CreateInstance(typeof(T), true); so.name = typeof(T).Name; return so; }
+        public static ScriptableObject CreateInstance(Type type) { ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true); so.name = type.Name; return so; }
+    }
+
+    public class YieldInstruction { }
+    public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+    public class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public sealed class WaitUntil : YieldInstruction { internal Func<bool> done; public WaitUntil(Func<bool> predicate) { done = predicate; } }
+    public sealed class WaitWhile : YieldInstruction { internal Func<bool> busy; public WaitWhile(Func<bool> predicate) { busy = predicate; } }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal MonoBehaviour owner;
+        internal string method;
+        internal bool done;
+        internal Func<bool> waiting;
+        internal int step;
+        internal bool Holds(IEnumerator e) { return stack.Contains(e); }
+    }
+}
