@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,11 +14,18 @@ using Xunit;
 public static class Host
 {
     public static string PrefsFile;
+    static Dictionary<FieldInfo, object> initialStatics;
 
     /// <summary>Sets the host up on a new prefs file (or the given one) and starts scene 0.</summary>
     public static void Start(string prefsFile = null)
     {
         PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+        // A start is a new process: the game's static fields (SaveAndLoad's first-load flag, languageNum...) begin anew.
+        if (initialStatics == null)
+            initialStatics = typeof(SaveAndLoad).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+        foreach (KeyValuePair<FieldInfo, object> f in initialStatics) f.Key.SetValue(null, f.Value);
         Program.Setup(PrefsFile);
         Engine.Out = new StringWriter();
         Engine.Start();

@@ -109,7 +109,7 @@ namespace UnityEngine
                 return copy;
             }
             if (type.IsValueType) return v;
-            if (type.IsSerializable && !(type.Namespace ?? "").StartsWith("System"))
+            if ((type.Attributes & TypeAttributes.Serializable) != 0 && !(type.Namespace ?? "").StartsWith("System"))
             {
                 object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                     ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);

@@ -26,7 +26,7 @@ namespace UnityEngine
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
         static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
         static readonly List<string> sounds = new List<string>();
         static long counter;
         static int deferDepth;
@@ -205,7 +205,7 @@ namespace UnityEngine
         // ---- messages ----
         static MethodInfo Find(Type type, string name, bool withArg)
         {
-            string key = type.FullName + ":" + name + ":" + withArg;
+            var key = (type, name, withArg);
             if (methods.TryGetValue(key, out MethodInfo found)) return found;
             found = null;
             for (Type t = type; t != null && t != typeof(Object) && found == null; t = t.BaseType)
@@ -371,12 +371,6 @@ namespace UnityEngine
 
         static void EndOfFrame()
         {
-            foreach (KeyValuePair<Object, double> d in destroyQueue.ToArray())
-            {
-                if (d.Value > Time.timeD && !d.Key.destroyed) continue;
-                destroyQueue.Remove(d);
-                DestroyNow(d.Key);
-            }
             if (pendingOperation != null)
             {
                 AsyncOperation op = pendingOperation;
@@ -390,6 +384,13 @@ namespace UnityEngine
                 }
             }
             if (pendingScene >= 0) { int index = pendingScene; pendingScene = -1; LoadNow(index); }
+            // After a scene load, so a copy that destroys itself in its Awake (a second singleton) never gets Start.
+            foreach (KeyValuePair<Object, double> d in destroyQueue.ToArray())
+            {
+                if (d.Value > Time.timeD && !d.Key.destroyed) continue;
+                destroyQueue.Remove(d);
+                DestroyNow(d.Key);
+            }
             Input.EndFrame();
             if (Application.quitRequested && !Quitted) Quit();
         }
@@ -449,7 +450,10 @@ namespace UnityEngine
 
         public static void Click(string name)
         {
-            GameObject go = SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy && g.GetComponent<Button>() != null);
+            // "NAME#N" presses the N-th such button in creation order, for buttons that share a name (cards made from one prefab).
+            int hash = name.LastIndexOf('#'), nth = 1;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash); else nth = 1;
+            GameObject go = SceneObjects().Where(g => g.name == name && g.activeInHierarchy && g.GetComponent<Button>() != null).Skip(nth - 1).FirstOrDefault();
             if (go == null) { Out.WriteLine("no button " + name); Step(); return; }
             Button button = go.GetComponent<Button>();
             if (button.isActiveAndEnabled && button.interactable && EventSystem.current != null && EventSystem.current.isActiveAndEnabled)
@@ -510,7 +514,13 @@ namespace UnityEngine
                     if (a.isPlaying && a.clip != null)
                         sb.Append("music: ").Append(a.clip.name).Append(" volume ").Append(a.volume.ToString("0.##", CultureInfo.InvariantCulture)).Append('\n');
             }
-            sb.Append("sounds: ").Append(string.Join(", ", sounds)).Append('\n');
+            List<string> runs = new List<string>();
+            for (int i = 0, n; i < sounds.Count; i += n)
+            {
+                for (n = 1; i + n < sounds.Count && sounds[i + n] == sounds[i]; n++) { }
+                runs.Add(n > 1 ? sounds[i] + " x" + n : sounds[i]);
+            }
+            sb.Append("sounds: ").Append(string.Join(", ", runs)).Append('\n');
             sounds.Clear();
             return sb.ToString();
         }
