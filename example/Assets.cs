@@ -20,7 +20,7 @@ public static partial class Assets
         // Weapon 0 is the machine gun and 1 the sniper cannon of the tutorial; 2 fires from four positions, 3 turns its gun point.
         string[] en = { "Machine Gun", "Sniper Cannon", "Quad Gun", "Spinner" };
         string[] kr = { "기관단총", "저격포", "4연장포", "회전포" };
-        float[] damage = { 10f, 40f, 8f, 12f }, delay = { 0.1f, 0.8f, 0.25f, 0.15f };
+        float[] damage = { 10f, 40f, 8f, 12f }, delay = { 0.1f, 0.8f, 0.25f, 0.15f }, reload = { 0.1f, 0.3f, 0.1f, 0.1f };
         int[] bullets = { 30, 6, 20, 40 }, perShot = { 1, 1, 4, 1 };
         Weapons = new PlayerWeapon[4];
         for (int i = 0; i < 4; i++)
@@ -28,7 +28,7 @@ public static partial class Assets
             PlayerWeapon w = Card<PlayerWeapon>("Weapon" + i, en[i], kr[i], "Weapon", "무기",
                 new[] { "Damage", "Fire Delay", "Bullets", "Bullets a Shot", "Reload" }, new[] { "공격력", "발사 간격", "탄창", "발사 수", "재장전" });
             w.damage = damage[i]; w.shootDelay = delay[i]; w.maxBulletNumber = bullets[i]; w.oneShotBulletNumber = perShot[i];
-            w.reloadDelay = 1.5f; w.reloadStartDelay = 0.5f; w.bulletSpeed = 10f; w.bulletType = "WeaponBullet" + i; w.weaponNumber = i;
+            w.reloadDelay = reload[i]; w.reloadStartDelay = 0.5f; w.bulletSpeed = 10f; w.bulletType = "WeaponBullet" + i; w.weaponNumber = i;
             Weapons[i] = w;
         }
 

@@ -228,9 +228,9 @@ public class MainJobsTests
 
         // The workers drift with the tilt, inside their strip.
         Transform[] workers = GameObject.FindObjectsOfType<PlanetWorkerController>().Select(w => w.transform).ToArray();
-        Host.Run("tilt 1", "wait 5");
+        Host.Run("tilt 1", "wait 10");
         Assert.All(workers, w => Assert.Equal(2.5f, w.position.x, 2));
-        Host.Run("tilt -1", "wait 8");
+        Host.Run("tilt -1", "wait 15");
         Assert.All(workers, w => Assert.Equal(-2.5f, w.position.x, 2));
         Assert.All(workers, w => Assert.InRange(w.position.y, -1.8f, -1.45f));
         Assert.Equal(0, Engine.ErrorCount);

@@ -1,0 +1,418 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The battle's jobs (shared/JOBS.md B1–B9), started from the main screen as a player starts them, then
+/// the rules and branches they rest on.
+/// </summary>
+public class BattleJobsTests
+{
+    /// <summary>Starts the game past the tutorials, sets the player's data, presses start and waits until the battle runs.</summary>
+    static string Battle(Action<DataManager> set = null)
+    {
+        Host.Start();
+        UnityEngine.Random.InitState(1);
+        lane = 0;
+        DataManager.Instance.tutorialOrder = 3;
+        DataManager.Instance.reviewPanelOpen = true;
+        if (set != null) set(DataManager.Instance);
+        return Host.Run("click StartButton", "wait 8", "show");
+    }
+
+    /// <summary>Owns and equips the towers, slot by slot.</summary>
+    static void Equip(DataManager d, params int[] towers)
+    {
+        for (int i = 0; i < towers.Length; i++) { d.selectedTowerNum[i] = towers[i]; d.towerEquipable[i] = true; d.towerCardCurrentPossessNumber[towers[i]] = 1; }
+    }
+
+    /// <summary>A strong player: a high weapon level, and the homing tower (21) in the first slot.</summary>
+    static void Strong(DataManager d, bool homing = true) { d.weaponCardLevel[0] = 30; if (homing) Equip(d, 21); }
+
+    static string Line(string shown, string name)
+    {
+        string line = shown.Split('\n').LastOrDefault(l => l.StartsWith(name + ": "));
+        return line == null ? null : line.Substring(name.Length + 2);
+    }
+
+    static GameManager Game() { return GameObject.Find("GameManager").GetComponent<GameManager>(); }
+    static CardManager Cards() { return GameObject.Find("CardManager").GetComponent<CardManager>(); }
+    static bool Shown(string name) { return GameObject.Find(name) != null; }
+    static int Loaded() { return GameObject.Find("BulletGrid").transform.Cast<Transform>().Count(t => t.GetChild(0).gameObject.activeSelf); }
+    static int CardLevel(int card) { return ((int[])typeof(CardManager).GetField("currentCardLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Cards()))[card]; }
+
+    static int lane;
+    static bool[] tutorials = new bool[6];
+
+    /// <summary>
+    /// Plays on for the given seconds or until the result screen: holds the screen across the lanes, high and low (when touch),
+    /// picks the first card but the warp whenever cards are offered, and reads each tutorial panel to its end.
+    /// </summary>
+    static string Play(float seconds, bool touch = true)
+    {
+        string shown = "";
+        string[] lanes = { "540 1500", "386 1500", "694 1500", "233 1500", "847 1500", "540 540", "386 540", "694 540", "233 540", "847 540" };
+        for (int i = 0; i < seconds && !Shown("ClearUI"); i++)
+        {
+            int panel = Enumerable.Range(0, 6).FirstOrDefault(p => Shown("TutorialPanel" + p), -1);
+            if (panel >= 0)
+            {
+                Assert.Equal(0f, Time.timeScale);
+                tutorials[panel] = true;
+                shown += Host.Run("wait 0.3", "click TutorialNext" + panel);
+            }
+            else if (Shown("CardPanel"))
+            {
+                string offer = Host.Run("wait 0.6", "show");
+                shown += offer + Host.Run("click Card" + (Line(offer, "CardTitle0") == "Warp" ? 1 : 0), "wait 0.6");
+            }
+            else shown += Host.Run(touch ? "touch " + lanes[lane++ % lanes.Length] + " 1" : "wait 1");
+        }
+        return shown + Host.Show();
+    }
+
+    // ---- B1 a stage ----
+
+    [Fact]
+    public void B1_StageWonBringsTheBossThenHomeBanksAndAdvances()
+    {
+        string shown = Battle(d => { Strong(d); d.currentStage = 1; d.currentGold = 100; });
+        Assert.Equal("LV.2", Line(shown, "StageText"));
+        Assert.Equal("100/100", Line(shown, "HpText"));
+        shown = Play(120);
+        Assert.Contains("warning", shown);
+        Assert.Equal(1f, GameObject.Find("MapFG").GetComponent<Image>().fillAmount);
+        Assert.Equal("WIN", Line(shown, "ClearTitle"));
+        Assert.Contains("gameWin", shown);
+        Assert.Equal(0f, Time.timeScale);
+        Lanvabex.Money gold = Game().currentStageGetMoney;
+        int boxes = int.Parse(Line(shown, "ClearBox"));
+
+        Host.Run("click HomeButton", "wait 1");
+        Assert.Equal("main", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, DataManager.Instance.currentStage);
+        Assert.Equal(1, DataManager.Instance.treeLevel);
+        Assert.Equal((Lanvabex.Money)100 + gold, DataManager.Instance.currentGold);
+        Assert.Equal(boxes, DataManager.Instance.currentPossessRainbowBoxNumber);
+        Assert.Equal(1, DataManager.Instance.playCount);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void B1_StageLostWhenTheBaseHpRunsOut()
+    {
+        Battle();
+        string shown = Host.Run("wait 120", "show");
+        Assert.Equal("LOSE", Line(shown, "ClearTitle"));
+        Assert.Equal("0/100", Line(shown, "HpText"));
+        Assert.Contains("enemyMeleeAttack", shown);
+        Assert.Equal(1, DataManager.Instance.loseCount);
+        Host.Run("click HomeButton", "wait 1");
+        Assert.Equal("main", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, DataManager.Instance.currentStage);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    // ---- B2 shooting ----
+
+    [Fact]
+    public void B2_HoldingTheScreenFiresTheClipWhichReloadsAndKillsPay()
+    {
+        Battle();
+        Assert.Equal(30, Loaded());
+        string shown = Host.Run("touch 540 1500 1", "show");
+        Assert.Contains("weaponBullet0 x", shown);
+        Assert.InRange(Loaded(), 18, 21);
+        shown = Host.Run("wait 5", "show");
+        Assert.Contains("reloadBullet", shown);
+        Assert.True(Loaded() > 21);
+
+        shown = Play(20);
+        Assert.NotEqual("0", Line(shown, "GoldText"));
+        Assert.Contains("enemyNormalDeath", shown);
+        Assert.True(GameObject.Find("ExpBar").GetComponent<Image>().fillAmount > 0f || Enumerable.Range(0, 36).Sum(CardLevel) > 0);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    // ---- B3 level-up cards ----
+
+    [Fact]
+    public void B3_LevelUpOffersThreeCardsWhileTimeStopsAndThePickApplies()
+    {
+        Battle();
+        for (int i = 0; i < 60 && !Shown("CardPanel"); i++) Host.Run("touch " + new[] { "540 1500", "386 1500", "694 1500", "233 1500", "847 1500" }[i % 5] + " 1");
+        string shown = Host.Show();
+        Assert.Equal("SELECT A CARD!", Line(shown, "CardPanelTitle"));
+        string[] titles = { Line(shown, "CardTitle0"), Line(shown, "CardTitle1"), Line(shown, "CardTitle2") };
+        Assert.Equal(3, titles.Distinct().Count());
+        Assert.Equal(0f, Time.timeScale);
+        // The cards take clicks once the panel has opened.
+        Host.Run("click Card0");
+        Assert.True(Shown("CardPanel"));
+        int card = Array.FindIndex(Assets.Cards, c => c.engTitle == titles[0]);
+        Host.Run("wait 0.6", "click Card0", "wait 0.6");
+        Assert.False(Shown("CardPanel"));
+        Assert.Equal(1, CardLevel(card));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    // ---- B4 satellites ----
+
+    [Fact]
+    public void B4_SatellitesOrbitRestAndAct()
+    {
+        Battle(d => d.upgradeLevel[0] = 1000);
+        for (int card = 18; card <= 25; card++) Cards().ApplyCardAbility(card);
+        GameObject[] satellites = GameObject.FindGameObjectsWithTag("Satellite");
+        Assert.Equal(8, satellites.Length);
+        Vector3 before = satellites[0].transform.position;
+        string shown = Host.Run("wait 1", "show");
+        Assert.NotEqual(before, satellites[0].transform.position);
+        shown += Play(150, false);
+        foreach (string sound in new[] { "towerBullet2", "multiShot0", "dumpMine", "smashSatellite", "stealHealth", "sticky", "trashSatellite", "shieldBullet" })
+            Assert.True(shown.Contains(sound), sound);
+        Assert.Contains("Mine(Clone)", GameObject.FindObjectsOfType<MineBullet>().Select(m => m.name));
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    // ---- B5 towers ----
+
+    [Fact]
+    public void B5_TowersShootPassivesApplyAndEachActiveSkillFires()
+    {
+        int[][] sets = { new[] { 0, 1, 2, 4 }, new[] { 11, 13, 14, 15 } };
+        string[][] sounds = { new[] { "powerUp", "skill_weaponReload", "skill_rocket", "skill_fireworks" }, new[] { "skill_heal", "skill_shield", "blackhole", "wind" } };
+        for (int s = 0; s < 2; s++)
+        {
+            Battle(d => Equip(d, sets[s]));
+            string shown = Host.Run("touch 540 1500 0.5") + Play(21, false);
+            Assert.Contains("towerSkillActivated", shown);
+            if (s == 0) Assert.Contains("towerBullet0", shown);
+            for (int i = 0; i < 4; i++) shown += Host.Run("click TowerSkill" + i, "wait 0.2");
+            shown += Host.Run("wait 1", "show");
+            Assert.Contains(s == 0 ? "DamageUpParticle" : "HealBaseParticle", GameObject.FindObjectsOfType<Transform>().Select(t => t.name));
+            Assert.True(Shown(s == 0 ? "SpeedUpParticle" : "SnowWindParticle"));
+        }
+        Battle(d => Equip(d, 3, 5, 7, 10));
+        Assert.Equal(0.5f, Game().towerSkill_weaponAttackSpeedUp);
+        Assert.Equal(0.5f, Game().towerSkill_getGoldAmountUp);
+        Assert.True(Shown("ThreeCushionWall"));
+        Assert.True(Shown("PassiveSkillParticle0"));
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    // ---- B6 continue ----
+
+    [Fact]
+    public void B6_ContinueAfterAWinFromStage10BanksAndRunsOnUntilDeath()
+    {
+        Battle(d => { Strong(d, false); d.currentStage = 10; });
+        string shown = Play(200);
+        Assert.Equal("WIN", Line(shown, "ClearTitle"));
+        Assert.True(Shown("ContinueButton"));
+        Lanvabex.Money gold = Game().currentStageGetMoney;
+        Lanvabex.Money before = DataManager.Instance.currentGold;
+        shown = Host.Run("click ContinueButton", "wait 3", "show");
+        Assert.False(Shown("ClearUI"));
+        Assert.False(Shown("MapGauge"));
+        Assert.Equal("+ 0:03", Line(shown, "ContinueTimer"));
+        Assert.Equal(before + gold, DataManager.Instance.currentGold);
+        Assert.Equal("0", Line(shown, "GoldText"));
+
+        shown = Host.Run("wait 300", "show");
+        Assert.Equal("WIN", Line(shown, "ClearTitle"));
+        Assert.False(Shown("ContinueButton"));
+        Assert.True(Shown("VideoButton"));
+        Host.Run("click HomeButton", "wait 1");
+        Assert.Equal(11, DataManager.Instance.currentStage);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    // ---- B7 bonus gold ad ----
+
+    [Fact]
+    public void B7_VideoButtonMultipliesTheUnbankedGold()
+    {
+        Battle();
+        Play(15);
+        string shown = Play(120, false);
+        Assert.Equal("LOSE", Line(shown, "ClearTitle"));
+        double gold = double.Parse(Line(shown, "ClearGold"));
+        int times = int.Parse(Line(shown, "VideoBonus").Substring(1));
+        Assert.True(gold > 0);
+        shown = Host.Run("click VideoButton", "wait 0.1", "show");
+        Assert.Contains("ad: rewarded shown", shown);
+        Assert.Equal(gold * times, double.Parse(Line(shown, "ClearGold")));
+        Assert.False(Shown("VideoButton"));
+        Host.Run("click HomeButton", "wait 1");
+        Assert.Equal(gold * times, (double)DataManager.Instance.currentGold);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    // ---- B8 battle tutorial ----
+
+    [Fact]
+    public void B8_FirstStageRunsTheTutorialPanelsPausingAndResuming()
+    {
+        Host.Start();
+        UnityEngine.Random.InitState(1);
+        lane = 0;
+        Strong(DataManager.Instance, false);
+        DataManager.Instance.upgradeLevel[0] = 50;
+        Host.Run("click StartButton", "wait 8");
+        Assert.True(Shown("TutorialTouch"));
+        Assert.False(Shown("PauseButton"));
+        tutorials = new bool[6];
+        Play(15, false);
+        Assert.True(tutorials[0] && tutorials[3]);
+        Play(300);
+        bool[] seen = tutorials;
+        Assert.Equal(new[] { true, true, true, true, true, false }, seen);
+        string shown = Host.Show();
+        Assert.Equal("WIN", Line(shown, "ClearTitle"));
+        Assert.Equal("1", Line(shown, "ClearBox"));
+        Host.Run("click HomeButton", "wait 1");
+        Assert.Equal(1, DataManager.Instance.tutorialOrder);
+        Assert.Equal(1, DataManager.Instance.currentPossessRainbowBoxNumber);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void B8_TowerSkillTutorialClosesWhenTheSkillIsPressed()
+    {
+        Battle(d => { d.tutorialOrder = 2; Equip(d, 0); });
+        for (int i = 0; i < 30 && !Shown("TutorialPanel5"); i++) Play(1, false);
+        string shown = Host.Run("wait 2", "show");
+        Assert.Equal("The tower's skill is ready. Press it!", Line(shown, "TutorialText5"));
+        Assert.Equal(0f, Time.timeScale);
+        shown = Host.Run("click TowerSkill0", "show");
+        Assert.False(Shown("TutorialPanel5"));
+        Assert.Contains("powerUp", shown);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(GameObject.Find("Canvas").transform, GameObject.Find("TowerSkillUI0").transform.parent);
+    }
+
+    // ---- B9 pause ----
+
+    [Fact]
+    public void B9_BackKeyOrPauseButtonPausesAndBackToMainEndsTheRun()
+    {
+        Battle();
+        Host.Run("key escape");
+        Assert.True(Shown("OptionPanel"));
+        Assert.Equal(0f, Time.timeScale);
+        Host.Run("key escape");
+        Assert.False(Shown("OptionPanel"));
+        Assert.Equal(1f, Time.timeScale);
+        Host.Run("click PauseButton", "click SfxButton");
+        Assert.True(DataManager.Instance.sfxOff);
+        string shown = Host.Run("click BackToMainButton", "show");
+        Assert.Equal("LOSE", Line(shown, "ClearTitle"));
+        Host.Run("key escape");
+        Assert.False(Shown("OptionPanel"));
+        Host.Run("click HomeButton", "wait 1");
+        Assert.Equal("main", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    // ---- the rules the jobs rest on ----
+
+    [Fact]
+    public void BaseDamageIsCutByDefenceButNeverBelowHalfAPercent()
+    {
+        Battle(d => d.upgradeLevel[1] = 3);
+        Game().TakePlayerDamage(10f);
+        Assert.Equal("93/100", Line(Host.Show(), "HpText"));
+        Game().TakePlayerDamage(2f);
+        Assert.Equal(92.5f, Game().currentBaseHp);
+        Cards().BecomeInstantlyInvincible(1f);
+        Game().TakePlayerDamage(50f);
+        Assert.Equal(92.5f, Game().currentBaseHp);
+    }
+
+    [Fact]
+    public void HpBarTurnsBerserkerWithTheCardAndFatalWithout()
+    {
+        Battle();
+        GameManager gm = Game();
+        Image bar = GameObject.Find("HpBar").GetComponent<Image>();
+        gm.TakePlayerDamage(60f);
+        Assert.Equal(gm.normalHpbarColor, bar.color);
+        gm.TakePlayerDamage(20f);
+        Assert.Equal(gm.fatalHpbarColor, bar.color);
+        float damage = gm.GetFinalWeaponDamage();
+        Cards().ApplyCardAbility(17);
+        gm.ResetHpBar();
+        Assert.Equal(gm.berserkerHpbarColor, bar.color);
+        Assert.True(Shown("BerserkerParticle"));
+        Assert.Equal(damage * 1.5f, gm.GetFinalWeaponDamage(), 3);
+        gm.GetBaseHP(50f);
+        Assert.Equal(gm.normalHpbarColor, bar.color);
+        Assert.Equal(damage, gm.GetFinalWeaponDamage(), 3);
+    }
+
+    [Fact]
+    public void CardOffersRerollPastMaxedCardsAndTheWarpDuringTheBoss()
+    {
+        Battle();
+        CardManager cm = Cards();
+        cm.ApplyCardAbility(14);
+        Game().SpawnBoss();
+        for (int i = 0; i < 40; i++)
+        {
+            cm.ShuffleAndShowCard();
+            string shown = Host.Show();
+            string[] titles = { Line(shown, "CardTitle0"), Line(shown, "CardTitle1"), Line(shown, "CardTitle2") };
+            Assert.Equal(3, titles.Distinct().Count());
+            Assert.DoesNotContain("Twin Shot", titles);
+            Assert.DoesNotContain("Warp", titles);
+        }
+    }
+
+    [Fact]
+    public void ActiveSkillWaitsForItsCoolDownAndStartsItAgain()
+    {
+        Battle(d => { Equip(d, 11); d.upgradeLevel[0] = 50; });
+        Game().TakePlayerDamage(300f);
+        Assert.DoesNotContain("skill_heal", Host.Run("wait 10", "click TowerSkill0", "show"));
+        Host.Run("wait 11");
+        float hp = Game().currentBaseHp;
+        string shown = Host.Run("click TowerSkill0", "show");
+        Assert.Contains("skill_heal", shown);
+        Assert.True(Game().currentBaseHp >= hp + 290f);
+        Assert.DoesNotContain("skill_heal", Host.Run("wait 1", "click TowerSkill0", "show"));
+        Assert.InRange(GameObject.Find("SkillActive0").GetComponent<Image>().fillAmount, 0.01f, 0.1f);
+    }
+
+    [Fact]
+    public void ContinueModeStrengthensEnemiesEveryFiveSeconds()
+    {
+        Battle(d => { Strong(d, false); d.currentStage = 10; });
+        Play(200);
+        Host.Run("click ContinueButton");
+        Assert.Equal(0.06f, Game().continueStengthValue, 3);
+        Host.Run("wait 10");
+        Assert.Equal(0.18f, Game().continueStengthValue, 3);
+        Enemy enemy = GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<Enemy>()).First(e => !e.boss);
+        Assert.True(enemy.finalMaxHp > enemy.basicMaxHp * 2f * 1.4f);
+    }
+
+    [Fact]
+    public void FullScreenAdFollowsTheStageAndPlayCountAfterLongEnoughRuns()
+    {
+        // Stage 3–12: every third play; 13–25: every second; over 25: every run over 30 s. Short runs never.
+        var cases = new[] { (5, 0, 20, true), (5, 1, 20, false), (5, 3, 3, false), (15, 2, 20, true), (15, 1, 20, false), (30, 7, 40, true), (30, 7, 15, false), (1, 0, 40, false) };
+        foreach (var (stage, plays, seconds, ad) in cases)
+        {
+            Battle(d => { d.currentStage = stage; d.playCount = plays; d.upgradeLevel[0] = 1000; });
+            string shown = Host.Run("wait " + seconds, "click PauseButton", "click BackToMainButton", "click HomeButton", "wait 1");
+            Assert.Equal(ad, shown.Contains("ad: interstitial shown"));
+            Assert.Equal(plays + 1, DataManager.Instance.playCount);
+        }
+    }
+}
