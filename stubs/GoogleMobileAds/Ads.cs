@@ -7,11 +7,16 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-    public class InterstitialAd
+    /// <summary>
+    /// What both kinds of full-screen ad share: loading, showing by printing a line, and closing.
+    /// </summary>
+    public abstract class FullScreenAd
     {
         private bool loaded;
 
         public event EventHandler<EventArgs> OnAdClosed;
+
+        protected abstract string Kind { get; }
 
         public void LoadAd(AdRequest request)
         {
@@ -28,42 +33,35 @@ namespace GoogleMobileAds.Api
             if (!loaded)
                 return;
             loaded = false;
-            Engine.Out.WriteLine("ad: interstitial shown");
+            Engine.Out.WriteLine("ad: " + Kind + " shown");
+            Watched();
             if (OnAdClosed != null)
                 OnAdClosed(this, EventArgs.Empty);
+        }
+
+        protected virtual void Watched()
+        {
         }
     }
 
-    public class RewardedAd
+    public class InterstitialAd : FullScreenAd
     {
-        private bool loaded;
+        protected override string Kind { get { return "interstitial"; } }
+    }
 
+    public class RewardedAd : FullScreenAd
+    {
         public event EventHandler<EventArgs> OnUserEarnedReward;
-        public event EventHandler<EventArgs> OnAdClosed;
 
-        public void LoadAd(AdRequest request)
-        {
-            loaded = true;
-        }
-
-        public bool IsLoaded()
-        {
-            return loaded;
-        }
+        protected override string Kind { get { return "rewarded"; } }
 
         /// <summary>
-        /// The player watches to the end, so the reward is earned, then the ad closes.
+        /// The player watches to the end, so the reward is earned before the ad closes.
         /// </summary>
-        public void Show()
+        protected override void Watched()
         {
-            if (!loaded)
-                return;
-            loaded = false;
-            Engine.Out.WriteLine("ad: rewarded shown");
             if (OnUserEarnedReward != null)
                 OnUserEarnedReward(this, EventArgs.Empty);
-            if (OnAdClosed != null)
-                OnAdClosed(this, EventArgs.Empty);
         }
     }
 }
