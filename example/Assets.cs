@@ -35,6 +35,8 @@ public static partial class Assets
         // Towers 0, 1, 2, 4, 11, 13, 14 and 15 have active skills, the rest passive ones; 0, 1, 2, 6, 7 and 21 shoot.
         int[] active = { 0, 1, 2, 4, 11, 13, 14, 15 };
         int[] attacking = { 0, 1, 2, 6, 7, 21 };
+        // What each tower's skill adds (GameManager's skill switches): a share, a duration in seconds, a count or a knockback.
+        float[] skill = { 0.5f, 0.5f, 0f, 0.1f, 3f, 0.2f, 0f, 0f, 0.1f, 5f, 0f, 0.3f, 0.01f, 5f, 3f, 1f, 0f, 0.05f, 0.2f, 0.5f, 0.2f, 0f };
         Towers = new Tower[22];
         for (int i = 0; i < 22; i++)
         {
@@ -54,7 +56,7 @@ public static partial class Assets
                 t.increaseHP = 0.1f; t.increaseDP = i % 2 == 0 ? 0.05f : 0f; t.regeneration = i % 3 == 0 ? 0.005f : 0f;
             }
             t.coolTime = 20f;
-            t.skillAbilityIncreaseAmount = 0.5f;
+            t.skillAbilityIncreaseAmount = skill[i];
             t.skillExplanation_en = "Skill of tower " + i;
             t.skillExplanation_kr = "타워 " + i + " 스킬";
             Towers[i] = t;

@@ -72,6 +72,10 @@ public static partial class Assets
                 e.boss = true; e.knockBackResistance = big == 0 ? 0.5f : 0.8f; e.destroyParticleName = "BossDead";
                 if (e is RangeEnemy r) { r.projectileName = "BossBullet"; r.shootCount = 2; r.projectileSpeed = 4f; }
             }
+            // The extra mini of stages 40 and up (Spawner.miniStrings) is no boss: only the stage's own boss ends the stage.
+            Enemy extra = t % 2 == 0 ? (Enemy)Foe<MeleeEnemy>("ExtraMini" + t, 40f, 3f, 50, 10f, 0.6f) : Foe<RangeEnemy>("ExtraMini" + t, 40f, 3f, 50, 10f, 0.6f, 2);
+            extra.knockBackResistance = 0.5f;
+            if (extra is RangeEnemy x) { x.projectileName = "BossBullet"; x.shootCount = 2; x.projectileSpeed = 4f; }
         }
         // A supply box drifts down to the base; shooting it down gives a box.
         SelfDestructiveEnemy box = Foe<SelfDestructiveEnemy>("Box", 10f, 0f, 20, 2f, 0.5f);

@@ -51,7 +51,7 @@ public static class BattleScene
                 enemySpawnRate = 3f, trashSpawnRate = 6f,
                 maxSpecies = new[] { 2, 3, 3, 4, 5 },
             };
-            spawner.miniStrings[t] = "Mini" + t;
+            spawner.miniStrings[t] = "ExtraMini" + t;
         }
         spawner.boxName = new[] { "Box" };
 

@@ -62,6 +62,7 @@ public class TreeManager : MonoBehaviour
     {
         SetHarvestableGoldAmount();
         CalculateHowManyTimesChangedAndSetTreeGoldAmount();
+        SaveAndLoad.Instance.moveUpStage = false;
         SetTreeRoot();
         SetMaxTreeGoldNumber();
         InitHowManyGoldHaveToCreate();

@@ -99,6 +99,10 @@ public class BattleJobsTests
         Assert.Equal((Lanvabex.Money)100 + gold, DataManager.Instance.currentGold);
         Assert.Equal(boxes, DataManager.Instance.currentPossessRainbowBoxNumber);
         Assert.Equal(1, DataManager.Instance.playCount);
+        // Time away after the win grows the tree at its new level (1 gold a second of 1000).
+        float grown = DataManager.Instance.treeFlourishedAmount;
+        Host.Run("away 100");
+        Assert.InRange(DataManager.Instance.treeFlourishedAmount - grown, 0.099f, 0.101f);
         Assert.Equal(0, Engine.ErrorCount);
     }
 
@@ -199,8 +203,8 @@ public class BattleJobsTests
             Assert.True(Shown(s == 0 ? "SpeedUpParticle" : "SnowWindParticle"));
         }
         Battle(d => Equip(d, 3, 5, 7, 10));
-        Assert.Equal(0.5f, Game().towerSkill_weaponAttackSpeedUp);
-        Assert.Equal(0.5f, Game().towerSkill_getGoldAmountUp);
+        Assert.Equal(0.1f, Game().towerSkill_weaponAttackSpeedUp);
+        Assert.Equal(0.2f, Game().towerSkill_getGoldAmountUp);
         Assert.True(Shown("ThreeCushionWall"));
         Assert.True(Shown("PassiveSkillParticle0"));
         Assert.Equal(0, Engine.ErrorCount);
@@ -384,7 +388,7 @@ public class BattleJobsTests
         float hp = Game().currentBaseHp;
         string shown = Host.Run("click TowerSkill0", "show");
         Assert.Contains("skill_heal", shown);
-        Assert.True(Game().currentBaseHp >= hp + 290f);
+        Assert.True(Game().currentBaseHp >= hp + 0.29f * Game().GetFinalBaseMaxHP());
         Assert.DoesNotContain("skill_heal", Host.Run("wait 1", "click TowerSkill0", "show"));
         Assert.InRange(GameObject.Find("SkillActive0").GetComponent<Image>().fillAmount, 0.01f, 0.1f);
     }

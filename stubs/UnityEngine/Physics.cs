@@ -116,7 +116,8 @@ namespace UnityEngine
 
         static void Notify(Collider2D self, Collider2D other, string message)
         {
-            if (self.destroyed || !self.gameObject.activeInHierarchy) return;
+            // A collider switched off earlier in this step's callbacks has lost its contacts: no Enter/Stay for it.
+            if (self.destroyed || !self.gameObject.activeInHierarchy || message != "OnTriggerExit2D" && !Live(other)) return;
             foreach (Component c in self.gameObject.components.ToArray())
                 if (c is MonoBehaviour && !c.destroyed && c.awoken && self.gameObject.activeInHierarchy) Engine.Call(c, message, other);
         }
