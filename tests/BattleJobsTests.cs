@@ -45,6 +45,8 @@ public class BattleJobsTests
     static int Loaded() { return GameObject.Find("BulletGrid").transform.Cast<Transform>().Count(t => t.GetChild(0).gameObject.activeSelf); }
     static int CardLevel(int card) { return ((int[])typeof(CardManager).GetField("currentCardLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Cards()))[card]; }
 
+    static Enemy[] Foes() { return GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<Enemy>()).ToArray(); }
+
     static int lane;
     static bool[] tutorials = new bool[6];
 
@@ -418,5 +420,108 @@ public class BattleJobsTests
             Assert.Equal(ad, shown.Contains("ad: interstitial shown"));
             Assert.Equal(plays + 1, DataManager.Instance.playCount);
         }
+    }
+
+    [Fact]
+    public void PassiveTowersMakeTheShotsExplodeStealHealthAndBounceOffTheWalls()
+    {
+        // Towers 6, 17 and 10 (stage 18's buffers and healers stop and gather above the middle).
+        Battle(d => { Equip(d, 6, 17, 10); d.currentStage = 18; });
+        Game().TakePlayerDamage(50f);
+        Enemy[] foes = null;
+        Enemy target = null;
+        for (int i = 0; i < 60 && target == null; i++)
+        {
+            Host.Run("wait 0.5");
+            foes = Foes();
+            target = foes.FirstOrDefault(e => e.transform.position.y < 3f && foes.Any(o => o != e && Vector2.Distance(o.transform.position, e.transform.position) < 1.2f));
+        }
+        Vector3 at = Camera.main.WorldToScreenPoint(target.transform.position);
+        GameObject shot = Fire(at.x, at.y);
+        float[] hp = null;
+        float baseHp = 0f;
+        for (int f = 0; f < 120 && shot.activeSelf; f++) { hp = foes.Select(e => e.currentHp).ToArray(); baseHp = Game().currentBaseHp; Engine.Step(); }
+        // The frame the shot lands, it hurts its target and the neighbour, and heals the base by 5% of its damage.
+        Assert.Equal(2, foes.Where((e, k) => e.currentHp < hp[k]).Count());
+        Assert.Equal(baseHp + 0.05f * Game().GetFinalWeaponDamage(), Game().currentBaseHp, 3);
+        // A low shot to the right turns back off the wall beside it.
+        shot = Fire(1075, 400);
+        Host.Run("wait 0.5");
+        Assert.True(shot.activeSelf && shot.transform.up.x < 0f);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    static GameObject Fire(float x, float y)
+    {
+        Engine.Execute("touch " + x + " " + y);
+        return GameObject.FindObjectsOfType<Bullet>().First(b => b.name.StartsWith("WeaponBullet")).gameObject;
+    }
+
+    [Fact]
+    public void HealersHealAndBuffersQuickenAndStrengthenTheEnemiesAround()
+    {
+        // Stage 16's theme sends attack-speed buffers, healers and power buffers; a few shots hurt them.
+        Battle(d => d.currentStage = 16);
+        bool healed = false, quickened = false, strengthened = false;
+        var last = new System.Collections.Generic.Dictionary<Enemy, (float hp, float damage)>();
+        for (int i = 0; i < 80 && !(healed && quickened && strengthened); i++)
+        {
+            Host.Run(i % 4 == 0 ? "touch " + (386 + i / 4 % 3 * 154) + " 1440 0.1" : "wait 0.5");
+            var now = new System.Collections.Generic.Dictionary<Enemy, (float hp, float damage)>();
+            foreach (Enemy e in Foes())
+            {
+                // Below 4.5 an enemy has not just come back from its pool, so only a heal or a buff raises these.
+                if (last.TryGetValue(e, out var was) && e.transform.position.y < 4.5f)
+                {
+                    healed |= e.currentHp > was.hp;
+                    strengthened |= e.finalDamage > was.damage;
+                }
+                quickened |= e.attackDelayBuffAmount > 0f;
+                now[e] = (e.currentHp, e.finalDamage);
+            }
+            last = now;
+        }
+        Assert.True(healed);
+        Assert.True(quickened);
+        Assert.True(strengthened);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void BombNukeAndWarpCardsActWhenPicked()
+    {
+        Battle();
+        // Only these three cards are left to offer: the others are at their max level.
+        int[] levels = (int[])typeof(CardManager).GetField("currentCardLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Cards());
+        for (int c = 0; c < 34; c++) if (c != 32) levels[c] = Assets.Cards[c].maxLevel;
+        // A level-up may have opened the panel already; else it opens as a level-up opens it.
+        Action<string> pick = title =>
+        {
+            if (!Shown("CardPanel")) Cards().ShuffleAndShowCard();
+            string offer = Host.Run("wait 0.6", "show");
+            Host.Run("click Card" + Enumerable.Range(0, 3).First(i => Line(offer, "CardTitle" + i) == title), "wait 0.6");
+        };
+        // The bomb flies up the middle and bursts on the first enemy there.
+        for (int i = 0; i < 30 && !Foes().Any(e => Mathf.Abs(e.transform.position.x) < 1f && e.transform.position.y < 4f); i++) Host.Run("wait 0.5");
+        Lanvabex.Money gold = Game().currentStageGetMoney;
+        pick("Bomb");
+        GameObject bomb = GameObject.FindObjectsOfType<Bullet>().First(b => b.name.StartsWith("Bomb")).gameObject;
+        Host.Run("wait 2");
+        Assert.False(bomb.activeSelf);
+        Assert.True(Game().currentStageGetMoney > gold);
+
+        Host.Run("wait 3");
+        Enemy[] foes = Foes();
+        Assert.NotEmpty(foes);
+        pick("Nuke");
+        Host.Run("wait 1.5");
+        Assert.All(foes, e => Assert.False(e.gameObject.activeSelf));
+
+        pick("Warp");
+        string shown = Host.Run("wait 4", "show");
+        Assert.Equal(1f, GameObject.Find("MapFG").GetComponent<Image>().fillAmount);
+        Assert.Contains("warning", shown);
+        Assert.Contains(Foes(), e => e.boss);
+        Assert.Equal(0, Engine.ErrorCount);
     }
 }
