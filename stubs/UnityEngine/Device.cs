@@ -18,13 +18,9 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }
         public static float time { get { return (float)timeD; } }
-        public static float fixedTime { get { return (float)fixedTimeD; } }
-        public static float unscaledTime { get { return (float)unscaledTimeD; } }
         public static float realtimeSinceStartup { get { return (float)unscaledTimeD; } }
-        public static float timeSinceLevelLoad { get { return (float)timeD; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta * timeScale; } }
         public static float unscaledDeltaTime { get { return frameDelta; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
 
         internal static void BeginFrame()
         {
@@ -41,8 +37,6 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Escape, Space, Return, Backspace, Menu }
-
     public static class Input
     {
         static bool down, held, up;
@@ -53,8 +47,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
         public static bool GetKeyDown(string name) { return keys.Contains(name.ToLowerInvariant()); }
-        public static bool GetKeyDown(KeyCode key) { return GetKeyDown(key.ToString()); }
-        public static int touchCount { get { return held ? 1 : 0; } }
 
         internal static void Press(Vector3 at) { mousePosition = at; down = held = true; up = false; }
         internal static void Hold() { down = false; }
@@ -68,20 +60,16 @@ namespace UnityEngine
     {
         public static int width { get; private set; }
         public static int height { get; private set; }
-        public static bool fullScreen;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
         internal static void Reset() { width = 1080; height = 1920; }
     }
 
     public enum SystemLanguage { English, Korean }
-    public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
 
     public static class Application
     {
         internal static bool quitRequested;
         public static int targetFrameRate = -1;
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static SystemLanguage systemLanguage
         {
             get
@@ -168,18 +156,12 @@ namespace UnityEngine
         public static ILogger unityLogger { get; } = new Logger();
         static void Write(string kind, object message) { if (unityLogger.logEnabled) Console.Error.WriteLine(kind + message); }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
-        public static void LogWarning(object message) { Write("warning: ", message); }
         public static void LogError(object message) { Write("error: ", message); }
-        public static void LogError(object message, Object context) { Write("error: ", message); }
-        public static void LogException(Exception e) { Write("exception: ", e); }
     }
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
-        public Color backgroundColor;
         public static Camera main
         {
             get { return Engine.SceneObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); }
@@ -202,9 +184,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
 }
@@ -219,7 +198,6 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static int sceneCountInBuildSettings { get { return Engine.SceneCount; } }
         public static Scene GetActiveScene() { return new Scene { buildIndex = Engine.ActiveScene }; }
         public static void LoadScene(int sceneBuildIndex) { Engine.LoadScene(sceneBuildIndex); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Engine.LoadSceneAsync(sceneBuildIndex); }

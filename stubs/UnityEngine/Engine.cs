@@ -16,7 +16,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        class Invocation { public MonoBehaviour owner; public string method; public double at; public float repeat; }
+        class Invocation { public MonoBehaviour owner; public string method; public double at; }
         class Timer { public Component owner; public bool unscaled; public double at; public Action action; }
 
         static readonly List<GameObject> objects = new List<GameObject>();
@@ -43,7 +43,6 @@ namespace UnityEngine
         public static DateTime Now { get { return ClockStart.AddSeconds(Time.unscaledTimeD + awaySeconds); } }
         internal static int ActiveScene { get; private set; }
         internal static string SceneName(int index) { return index >= 0 && index < scenes.Count ? scenes[index].Key : ""; }
-        internal static int SceneCount { get { return scenes.Count; } }
 
         public static void Reset()
         {
@@ -285,8 +284,6 @@ namespace UnityEngine
                 else if (y is WaitForSecondsRealtime wr) { double until = Time.unscaledTimeD + wr.seconds; co.waiting = () => Time.unscaledTimeD >= until; }
                 else if (y is Coroutine other) co.waiting = () => other.done;
                 else if (y is AsyncOperation op) co.waiting = () => op.isDone;
-                else if (y is WaitUntil wu) co.waiting = wu.done;
-                else if (y is WaitWhile ww) co.waiting = () => !ww.busy();
                 return;
             }
         }
@@ -307,12 +304,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
-            invocations.Add(new Invocation { owner = owner, method = method, at = Time.timeD + time, repeat = repeat });
+            invocations.Add(new Invocation { owner = owner, method = method, at = Time.timeD + time });
         }
-        internal static void CancelInvoke(MonoBehaviour owner, string method) { invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return invocations.Any(i => i.owner == owner && i.method == method); }
 
         static void RunInvocations()
         {
@@ -320,7 +315,7 @@ namespace UnityEngine
             {
                 if (i.owner.destroyed) { invocations.Remove(i); continue; }
                 if (Time.timeD < i.at) continue;
-                if (i.repeat > 0) i.at += i.repeat; else invocations.Remove(i);
+                invocations.Remove(i);
                 Call(i.owner, i.method, null);
             }
         }

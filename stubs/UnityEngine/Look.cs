@@ -12,17 +12,13 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { name = source.name; color = source.color; }
     }
-    public class Texture2D : Object { }
 
     public class Renderer : Component
     {
         bool isEnabled = true;
         public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
         public Material material;
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public bool isVisible { get { return isEnabled && gameObject.activeInHierarchy; } }
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, Size)); } }
         internal virtual Vector3 Size { get { return Vector3.one; } }
     }
@@ -31,7 +27,7 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
         internal override Vector3 Size { get { return sprite != null && sprite.bounds.size != Vector3.zero ? sprite.bounds.size : Vector3.one; } }
     }
 
@@ -39,13 +35,9 @@ namespace UnityEngine
     {
         Vector3[] points = new Vector3[0];
         public bool useWorldSpace = true;
-        public bool loop;
-        public float startWidth, endWidth, widthMultiplier = 1f;
-        public Color startColor = Color.white, endColor = Color.white;
         public int positionCount { get { return points.Length; } set { Array.Resize(ref points, value); } }
         public void SetPosition(int index, Vector3 position) { points[index] = position; }
         public Vector3 GetPosition(int index) { return points[index]; }
-        public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < points.Length; i++) points[i] = positions[i]; }
     }
 
     public class ParticleSystem : Component
@@ -77,18 +69,13 @@ namespace UnityEngine
         bool playing;
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
-        public bool loop, mute, playOnAwake;
+        public bool loop;
         public bool isPlaying { get { return playing && isActiveAndEnabled; } }
-        public float time;
         public void Play() { playing = true; if (clip != null) Engine.Played(clip.name); }
         public void PlayDelayed(float delay) { Play(); }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
-        public void UnPause() { playing = true; }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Engine.Played(c.name); }
-        void OnEnable() { if (playOnAwake && clip != null) Play(); }
     }
 
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
@@ -103,7 +90,6 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public AnimatorUpdateMode updateMode;
         public float speed = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController;
 
         public void AddEvent(string when, float delay, string method) { events.Add(new ClipEvent { when = when, delay = delay, method = method }); }
         public void AddSwitch(string when, float delay, Behaviour target, bool on) { events.Add(new ClipEvent { when = when, delay = delay, target = target, on = on }); }
@@ -127,7 +113,6 @@ namespace UnityEngine
         void OnDisable() { Engine.CancelTimers(this); }
 
         public void SetTrigger(string name) { parameters[name] = true; Fire(name); }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
         public void SetBool(string name, bool value)
         {
             bool was = GetBool(name);
@@ -135,13 +120,8 @@ namespace UnityEngine
             if (value && !was) Fire(name);
         }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public void Play(string stateName) { Fire(stateName); }
-        public void Rebind() { parameters.Clear(); }
     }
-
-    public class RuntimeAnimatorController : Object { }
 }

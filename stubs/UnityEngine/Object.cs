@@ -30,7 +30,6 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
-        public int GetInstanceID() { return GetHashCode(); }
 
         public static T Instantiate<T>(T original) where T : Object { return Clone.Copy(original, null, false, null, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Clone.Copy(original, parent, false, null, null); }
@@ -42,7 +41,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.QueueDestroy(obj, t); }
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
         public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -50,7 +48,6 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keep = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
@@ -134,11 +131,6 @@ namespace UnityEngine
             found.AddRange(t.gameObject.GetComponents<T>());
             foreach (Transform child in t.children.ToArray()) Collect(child, includeInactive, found);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = trans; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
-        }
 
         public bool CompareTag(string t) { return tag == t; }
 
@@ -156,7 +148,6 @@ namespace UnityEngine
             return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
@@ -176,12 +167,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
         public bool CompareTag(string t) { return go.tag == t; }
         public void SendMessage(string methodName) { go.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
@@ -209,16 +198,8 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Engine.Call(this, methodName, null)); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.Holds(routine)); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.method == methodName); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
     }
 
     public class ScriptableObject : Object
@@ -230,10 +211,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitUntil : YieldInstruction { internal Func<bool> done; public WaitUntil(Func<bool> predicate) { done = predicate; } }
-    public sealed class WaitWhile : YieldInstruction { internal Func<bool> busy; public WaitWhile(Func<bool> predicate) { busy = predicate; } }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -243,6 +220,5 @@ namespace UnityEngine
         internal bool done;
         internal Func<bool> waiting;
         internal int step;
-        internal bool Holds(IEnumerator e) { return stack.Contains(e); }
     }
 }

@@ -6,16 +6,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float angularVelocity;
-        public float gravityScale = 1f;
-        public bool isKinematic;
         public bool simulated = true;
-        public RigidbodyType2D bodyType;
     }
 
     public class Collider2D : Behaviour

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class UnityEvent
@@ -16,16 +15,6 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0>
-    {
-        List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
     }
 }
 
@@ -38,7 +27,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
         void OnEnable() { current = this; }
         void OnDisable() { if (current == this) current = null; }
-        public bool IsPointerOverGameObject() { return false; }
     }
 }
 
@@ -51,27 +39,19 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public Material material;
-        public bool raycastTarget = true;
     }
 
     public class MaskableGraphic : Graphic { }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
-        public TextAnchor alignment;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public float fillAmount = 1f;
-        public Type type;
-        public bool preserveAspect;
         public void SetNativeSize() { }
     }
 
@@ -79,7 +59,6 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public Graphic targetGraphic;
-        public Graphic image { get { return targetGraphic; } set { targetGraphic = value; } }
     }
 
     public class Button : Selectable
@@ -88,24 +67,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class LayoutGroup : UIBehaviour
-    {
-        public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
-    }
-    public class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public Vector2 cellSize = new Vector2(100f, 100f);
-        public Vector2 spacing;
-    }
-}
-
-namespace UnityEngine
-{
-    [Serializable]
-    public class RectOffset { public int left, right, top, bottom; }
-    public class Canvas : Behaviour { public int sortingOrder; }
+    public class LayoutGroup : UIBehaviour { }
+    public class HorizontalLayoutGroup : LayoutGroup { }
+    public class GridLayoutGroup : LayoutGroup { }
 }
