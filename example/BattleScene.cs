@@ -33,9 +33,9 @@ public static class BattleScene
         spawner.enemyObjectPooler = Pooler("EnemyObjectPooler", Assets.Enemies, 2);
         spawner.boxObjectPooler = Pooler("BoxObjectPooler", Assets.Boxes, 1);
 
-        // ---- the spawner: five lanes at the top, 8 themes of five stages each ----
+        // ---- the spawner: five lanes at the top over the width of the towers, 8 themes of five stages each ----
         spawner.spawnPos = new Transform[5];
-        for (int i = 0; i < 5; i++) spawner.spawnPos[i] = At(Obj("SpawnPos" + i), (i - 2) * 0.8f, 6f);
+        for (int i = 0; i < 5; i++) spawner.spawnPos[i] = At(Obj("SpawnPos" + i), (i - 2) * 1.1f, 6f);
         spawner.bossSpawnPos = At(Obj("BossSpawnPos"), 0f, 6f);
         spawner.enemies = new Spawner.EnemyName[8];
         spawner.miniStrings = new string[8];
@@ -55,7 +55,7 @@ public static class BattleScene
         }
         spawner.boxName = new[] { "Box" };
 
-        // ---- the world: ground with the base, weapons and towers; end lines; three-cushion walls; barrier ----
+        // ---- the world: ground with the base, weapons and towers; end lines beyond the satellites' sweep; three-cushion walls; barrier ----
         Transform ground = At(Obj("Ground"), 0f, -4.3f);
         gm.ground = ground;
         GameObject baseGo = Obj("Base", ground, typeof(BoxCollider2D));
@@ -91,13 +91,16 @@ public static class BattleScene
             gm.towerShootPos[i] = At(Obj("TowerMuzzle" + i, gm.towerSpriteGFX[i].transform), 0f, 0.3f, true);
             gm.passiveSkillParticle[i] = Panel("PassiveSkillParticle" + i, gm.towerSprite[i].transform);
         }
-        foreach (float[] e in new[] { new[] { 0f, 7f, 10f, 1f }, new[] { 0f, -6.5f, 10f, 1f }, new[] { -3.6f, 0f, 1f, 16f }, new[] { 3.6f, 0f, 1f, 16f } })
+        foreach (float[] e in new[] { new[] { 0f, 7f, 10f, 1f }, new[] { 0f, -6.5f, 10f, 1f }, new[] { -4.6f, 0f, 1f, 16f }, new[] { 4.6f, 0f, 1f, 16f } })
         {
             GameObject line = Obj("Endline", null, typeof(BoxCollider2D));
             line.tag = "Endline";
             At(line, e[0], e[1]);
             Trigger(line, e[2], e[3]);
         }
+        // The satellites' first orbit (RevolvedSatellite's orbit 0), drawn when the battle starts.
+        DrawCircleLine orbit = Obj("OrbitLine", null, typeof(LineRenderer)).AddComponent<DrawCircleLine>();
+        orbit.segments = 60; orbit.xradius = orbit.yradius = 5f; orbit.center = new Vector3(0f, -6f, 0f);
         gm.threeCushionWall = Panel("ThreeCushionWall");
         foreach (float[] w in new[] { new[] { -2.9f, 0f, 0.3f, 12f }, new[] { 2.9f, 0f, 0.3f, 12f }, new[] { 0f, 5.3f, 6f, 0.3f } })
             Trigger(At(Obj("Wall", gm.threeCushionWall.transform, typeof(BoxCollider2D)), w[0], w[1]).gameObject, w[2], w[3]);

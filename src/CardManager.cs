@@ -417,6 +417,8 @@ public class CardManager : MonoBehaviour
     {
         SaveAndLoad.Instance.TimeScaleRestoreController();
         cardPanel.SetActive(false);
+        // A level-up that waited while this offer was open gets its own offer now.
+        gameManager.SetExp(0);
     }
 
     [System.Serializable]

@@ -757,9 +757,9 @@ public class GameManager : MonoBehaviour
             tutorialExpShown = true;
         }
 
-        // At most one level-up per call, and the surplus carries over. A single large gain can
-        // leave currentExp above the need until the next call.
-        if (currentExp >= CalculateNeedExp())
+        // At most one level-up per call, and the surplus carries over. A single large gain, or a
+        // level-up while a card offer is open, waits above the need until the next call.
+        if (currentExp >= CalculateNeedExp() && !cardManager.cardPanel.activeSelf)
         {
             currentExp -= CalculateNeedExp();
             currentExpLevel++;
@@ -1331,6 +1331,7 @@ public class GameManager : MonoBehaviour
 
         yield return new WaitForSeconds(0.47f);
 
+        enemies = GameObject.FindGameObjectsWithTag("Enemy");
         for (int i = 0; i < enemies.Length; i++)
         {
             enemies[i].GetComponent<Enemy>().TakeDamage(GetFinalAverageDamage() * damageAmount / 3f);

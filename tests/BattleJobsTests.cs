@@ -57,7 +57,7 @@ public class BattleJobsTests
     static string Play(float seconds, bool touch = true)
     {
         string shown = "";
-        string[] lanes = { "540 1500", "386 1500", "694 1500", "233 1500", "847 1500", "540 540", "386 540", "694 540", "233 540", "847 540" };
+        string[] lanes = { "540 1500", "329 1500", "751 1500", "118 1500", "962 1500", "540 540", "329 540", "751 540", "118 540", "962 540" };
         for (int i = 0; i < seconds && !Shown("ClearUI"); i++)
         {
             int panel = Enumerable.Range(0, 6).FirstOrDefault(p => Shown("TutorialPanel" + p), -1);
@@ -150,7 +150,7 @@ public class BattleJobsTests
     public void B3_LevelUpOffersThreeCardsWhileTimeStopsAndThePickApplies()
     {
         Battle();
-        for (int i = 0; i < 60 && !Shown("CardPanel"); i++) Host.Run("touch " + new[] { "540 1500", "386 1500", "694 1500", "233 1500", "847 1500" }[i % 5] + " 1");
+        for (int i = 0; i < 60 && !Shown("CardPanel"); i++) Host.Run("touch " + new[] { "540 1500", "329 1500", "751 1500", "118 1500", "962 1500" }[i % 5] + " 1");
         string shown = Host.Show();
         Assert.Equal("SELECT A CARD!", Line(shown, "CardPanelTitle"));
         string[] titles = { Line(shown, "CardTitle0"), Line(shown, "CardTitle1"), Line(shown, "CardTitle2") };
@@ -396,6 +396,51 @@ public class BattleJobsTests
     }
 
     [Fact]
+    public void BombingWavesHitOnlyTheEnemiesStillThere()
+    {
+        Battle(d => Equip(d, 4));
+        Host.Run("wait 18");
+        // No more enemies come, so none of the dead comes back from its pool. These outlast the
+        // first wave, and the second kills them.
+        Game().spawner.StopAllCoroutines();
+        Enemy[] foes = Foes();
+        Assert.NotEmpty(foes);
+        foreach (Enemy e in foes) e.currentHp = GameManager.bigNumber;
+        Host.Run("click TowerSkill0", "wait 1.1");
+        foreach (Enemy e in foes) e.currentHp = 1f;
+        Host.Run("wait 0.36");
+        Assert.All(foes, e => Assert.False(e.gameObject.activeSelf));
+        float[] hp = foes.Select(e => e.currentHp).ToArray();
+        // Their deaths bring a level-up; once it is answered, the third wave passes the dead by.
+        while (Shown("CardPanel")) Host.Run("wait 0.6", "click Card0", "wait 0.6");
+        Host.Run("wait 0.5");
+        Assert.Equal(hp, foes.Select(e => e.currentHp));
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void TwoLevelUpsInOneFrameEachGetAnOfferAndTimeRunsAfterTheLast()
+    {
+        Battle();
+        Host.Run("wait 3");
+        // Experience for the first level and almost all of the second; two kills in one frame bring both.
+        typeof(GameManager).GetField("currentExp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Game(), 29f);
+        Enemy[] foes = Foes();
+        foes[0].TakeDamage(GameManager.bigNumber);
+        foes[1].TakeDamage(GameManager.bigNumber);
+        for (int offer = 0; offer < 2; offer++)
+        {
+            Host.Run("wait 0.6");
+            Assert.True(Shown("CardPanel"));
+            Assert.Equal(0f, Time.timeScale);
+            Host.Run("click Card0", "wait 0.6");
+        }
+        Assert.False(Shown("CardPanel"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
     public void ContinueModeStrengthensEnemiesEveryFiveSeconds()
     {
         Battle(d => { Strong(d, false); d.currentStage = 10; });
@@ -460,13 +505,13 @@ public class BattleJobsTests
     [Fact]
     public void HealersHealAndBuffersQuickenAndStrengthenTheEnemiesAround()
     {
-        // Stage 16's theme sends attack-speed buffers, healers and power buffers; a few shots hurt them.
-        Battle(d => d.currentStage = 16);
+        // Stage 16's theme sends attack-speed buffers, healers and power buffers; a few shots hurt them, and the base holds.
+        Battle(d => { d.currentStage = 16; d.upgradeLevel[0] = 1000; });
         bool healed = false, quickened = false, strengthened = false;
         var last = new System.Collections.Generic.Dictionary<Enemy, (float hp, float damage)>();
-        for (int i = 0; i < 80 && !(healed && quickened && strengthened); i++)
+        for (int i = 0; i < 120 && !(healed && quickened && strengthened); i++)
         {
-            Host.Run(i % 4 == 0 ? "touch " + (386 + i / 4 % 3 * 154) + " 1440 0.1" : "wait 0.5");
+            Host.Run(i % 4 == 0 ? "touch " + (329 + i / 4 % 3 * 211) + " 1440 0.1" : "wait 0.5");
             var now = new System.Collections.Generic.Dictionary<Enemy, (float hp, float damage)>();
             foreach (Enemy e in Foes())
             {
