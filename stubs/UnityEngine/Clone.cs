@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     static class Clone
     {
-        internal static T Copy<T>(T original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation) where T : Object
+        internal static T Copy<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
@@ -30,7 +30,7 @@ namespace UnityEngine
                 foreach (KeyValuePair<Object, Object> kv in map.ToArray())
                     if (kv.Key is Component from && !(from is Transform)) CopyFields(from, kv.Value, map);
                 root.name = source.name + "(Clone)";
-                if (parent != null) root.transform.SetParent(parent, worldSpace);
+                if (parent != null) root.transform.SetParent(parent, false);
                 if (position.HasValue) root.transform.position = position.Value;
                 if (rotation.HasValue) root.transform.rotation = rotation.Value;
                 result = map[original];
@@ -43,7 +43,6 @@ namespace UnityEngine
             GameObject copy = new GameObject(source.name);
             copy.active = source.active;
             copy.tag = source.tag;
-            copy.layer = source.layer;
             Transform st = source.transform, ct = copy.transform;
             ct.localPosition = st.localPosition; ct.localRotation = st.localRotation; ct.localScale = st.localScale;
             map[source] = copy;

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }
         public static float time { get { return (float)timeD; } }
-        public static float realtimeSinceStartup { get { return (float)unscaledTimeD; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta * timeScale; } }
         public static float unscaledDeltaTime { get { return frameDelta; } }
 
@@ -39,21 +38,20 @@ namespace UnityEngine
 
     public static class Input
     {
-        static bool down, held, up;
+        static bool down, held;
         static readonly HashSet<string> keys = new HashSet<string>();
         public static Vector3 mousePosition { get; private set; }
         public static Vector3 acceleration;
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButton(int button) { return button == 0 && held; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
         public static bool GetKeyDown(string name) { return keys.Contains(name.ToLowerInvariant()); }
 
-        internal static void Press(Vector3 at) { mousePosition = at; down = held = true; up = false; }
+        internal static void Press(Vector3 at) { mousePosition = at; down = held = true; }
         internal static void Hold() { down = false; }
-        internal static void Release() { held = false; up = true; }
+        internal static void Release() { held = false; }
         internal static void PressKey(string name) { keys.Add(name.ToLowerInvariant()); }
-        internal static void EndFrame() { down = false; up = false; keys.Clear(); }
-        internal static void Reset() { down = held = up = false; keys.Clear(); mousePosition = Vector3.zero; acceleration = new Vector3(0f, -1f, 0f); }
+        internal static void EndFrame() { down = false; keys.Clear(); }
+        internal static void Reset() { down = held = false; keys.Clear(); mousePosition = Vector3.zero; acceleration = new Vector3(0f, -1f, 0f); }
     }
 
     public static class Screen
@@ -122,24 +120,19 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Set(key, "i" + value.ToString(CultureInfo.InvariantCulture)); }
         public static void SetFloat(string key, float value) { Set(key, "f" + value.ToString("R", CultureInfo.InvariantCulture)); }
         public static void SetString(string key, string value) { Set(key, "s" + value); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
         {
             return values.TryGetValue(key, out string v) && v[0] == 'i' ? int.Parse(v.Substring(1), CultureInfo.InvariantCulture) : defaultValue;
         }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue)
         {
             return values.TryGetValue(key, out string v) && v[0] == 'f' ? float.Parse(v.Substring(1), CultureInfo.InvariantCulture) : defaultValue;
         }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
             return values.TryGetValue(key, out string v) && v[0] == 's' ? v.Substring(1) : defaultValue;
         }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
-        public static void DeleteAll() { values.Clear(); Save(); }
         public static void Save()
         {
             if (path == null) return;
@@ -183,9 +176,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }
 
 namespace UnityEngine.SceneManagement

@@ -24,7 +24,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<Timer> timers = new List<Timer>();
-        static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
+        static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
         static readonly List<string> sounds = new List<string>();
@@ -159,11 +159,11 @@ namespace UnityEngine
                 if (go.order > start && !go.destroyed && !go.IsTemplate && go.activeInHierarchy) WakeObject(go);
         }
 
-        internal static void QueueDestroy(Object obj, float t)
+        internal static void QueueDestroy(Object obj)
         {
             if (obj.destroyQueued) return;
             obj.destroyQueued = true;
-            destroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.timeD + t));
+            destroyQueue.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -370,7 +370,7 @@ namespace UnityEngine
             {
                 AsyncOperation op = pendingOperation;
                 op.progress = Math.Min(0.9f, op.progress + 0.3f);
-                if (op.progress >= 0.9f && op.allowSceneActivation)
+                if (op.progress >= 0.9f)
                 {
                     pendingOperation = null;
                     LoadNow(op.scene);
@@ -380,11 +380,10 @@ namespace UnityEngine
             }
             if (pendingScene >= 0) { int index = pendingScene; pendingScene = -1; LoadNow(index); }
             // After a scene load, so a copy that destroys itself in its Awake (a second singleton) never gets Start.
-            foreach (KeyValuePair<Object, double> d in destroyQueue.ToArray())
+            foreach (Object d in destroyQueue.ToArray())
             {
-                if (d.Value > Time.timeD && !d.Key.destroyed) continue;
                 destroyQueue.Remove(d);
-                DestroyNow(d.Key);
+                DestroyNow(d);
             }
             Input.EndFrame();
             if (Application.quitRequested && !Quitted) Quit();
@@ -526,6 +525,5 @@ namespace UnityEngine
         internal int scene;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
     }
 }

@@ -8,9 +8,7 @@ namespace UnityEngine
     public class Sprite : Object { public Bounds bounds; }
     public class Material : Object
     {
-        public Color color = Color.white;
         public Material() { }
-        public Material(Material source) { name = source.name; color = source.color; }
     }
 
     public class Renderer : Component
@@ -43,16 +41,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         float shapeRadius = 1f;
-        bool playing;
-        public bool playOnAwake = true;
-        public bool isPlaying { get { return playing && gameObject.activeInHierarchy; } }
-        public void Play() { playing = true; }
-        public void Play(bool withChildren) { playing = true; }
-        public void Stop() { playing = false; }
-        public void Stop(bool withChildren) { playing = false; }
-        public void Clear() { }
-        public void Pause() { playing = false; }
-        void OnEnable() { if (playOnAwake) playing = true; }
         public ShapeModule shape { get { return new ShapeModule(this); } }
         public struct ShapeModule
         {
@@ -62,7 +50,7 @@ namespace UnityEngine
         }
     }
 
-    public class AudioClip : Object { public float length = 1f; }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
@@ -87,9 +75,8 @@ namespace UnityEngine
         class ClipEvent { public string when; public float delay; public string method; public Behaviour target; public bool on; }
 
         readonly List<ClipEvent> events = new List<ClipEvent>();
-        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        [NonSerialized] readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
         public AnimatorUpdateMode updateMode;
-        public float speed = 1f;
 
         public void AddEvent(string when, float delay, string method) { events.Add(new ClipEvent { when = when, delay = delay, method = method }); }
         public void AddSwitch(string when, float delay, Behaviour target, bool on) { events.Add(new ClipEvent { when = when, delay = delay, target = target, on = on }); }
@@ -119,9 +106,6 @@ namespace UnityEngine
             parameters[name] = value;
             if (value && !was) Fire(name);
         }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public void Play(string stateName) { Fire(stateName); }
+        public bool GetBool(string name) { return parameters.TryGetValue(name, out bool v) && v; }
     }
 }

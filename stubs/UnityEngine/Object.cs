@@ -31,16 +31,13 @@ namespace UnityEngine
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static T Instantiate<T>(T original) where T : Object { return Clone.Copy(original, null, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Clone.Copy(original, parent, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return Clone.Copy(original, parent, instantiateInWorldSpace, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Clone.Copy(original, null, false, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return Clone.Copy(original, parent, false, position, rotation); }
+        public static T Instantiate<T>(T original) where T : Object { return Clone.Copy(original, null, null, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Clone.Copy(original, parent, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Clone.Copy(original, null, position, rotation); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return Clone.Copy(original, parent, position, rotation); }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.QueueDestroy(obj, t); }
-        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
+        public static void Destroy(Object obj) { if (!IsNull(obj)) Engine.QueueDestroy(obj); }
+        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -63,9 +60,7 @@ namespace UnityEngine
         internal long order;
         Transform trans;
         public string tag = "Untagged";
-        public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] types) : this(name, false)
         {
@@ -114,29 +109,23 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { foreach (Component c in components) if (c is T t && !c.destroyed) return t; return default(T); }
-        public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
             List<T> found = new List<T>();
-            Collect(trans, includeInactive, found);
-            return found.ToArray();
+            Collect(trans, found);
+            return found.FirstOrDefault();
         }
-        static void Collect<T>(Transform t, bool includeInactive, List<T> found)
+        static void Collect<T>(Transform t, List<T> found)
         {
-            if (!includeInactive && !t.gameObject.active) return;
+            if (!t.gameObject.active) return;
             found.AddRange(t.gameObject.GetComponents<T>());
-            foreach (Transform child in t.children.ToArray()) Collect(child, includeInactive, found);
+            foreach (Transform child in t.children.ToArray()) Collect(child, found);
         }
 
         public bool CompareTag(string t) { return tag == t; }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             foreach (Component c in components.ToArray())
@@ -166,14 +155,8 @@ namespace UnityEngine
         internal virtual bool IsEnabled { get { return true; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         public bool CompareTag(string t) { return go.tag == t; }
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
     }
 
@@ -197,7 +180,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Engine.Call(this, methodName, null)); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
     }
@@ -205,7 +187,6 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { T so = (T)Activator.CreateInstance(typeof(T), true); so.name = typeof(T).Name; return so; }
-        public static ScriptableObject CreateInstance(Type type) { ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true); so.name = type.Name; return so; }
     }
 
     public class YieldInstruction { }

@@ -9,18 +9,15 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public bool simulated = true;
     }
 
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
-        internal Vector2 Center { get { return transform.TransformPoint(offset); } }
+        internal Vector2 Center { get { return transform.position; } }
         internal virtual Vector2 Extents { get { return Vector2.zero; } }
         internal virtual bool Contains(Vector2 p) { return false; }
         public Bounds bounds { get { Vector2 e = Extents; return new Bounds(Center, new Vector3(e.x * 2f, e.y * 2f, 0f)); } }
-        public bool OverlapPoint(Vector2 point) { return isActiveAndEnabled && Contains(point); }
     }
 
     public class CircleCollider2D : Collider2D
@@ -77,7 +74,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             foreach (Rigidbody2D body in Engine.Live<Rigidbody2D>())
-                if (body.simulated && body.velocity != Vector2.zero) body.transform.position += (Vector3)(body.velocity * dt);
+                if (body.velocity != Vector2.zero) body.transform.position += (Vector3)(body.velocity * dt);
             Collider2D[] live = colliders.Where(Live).ToArray();
             var now = new HashSet<(Collider2D, Collider2D)>();
             var boxes = live.Select(c => (c, c.Center, c.Extents)).OrderBy(t => t.Center.x - t.Extents.x).ToArray();
@@ -119,17 +116,6 @@ namespace UnityEngine
         public static Collider2D OverlapPoint(Vector2 point)
         {
             return colliders.Where(c => Live(c) && c.Contains(point)).OrderBy(c => c.transform.position.z).FirstOrDefault();
-        }
-
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
-        {
-            return colliders.Where(c => Live(c)).Where(c =>
-            {
-                Vector2 e = c.Extents, d = c.Center - point;
-                if (c is CircleCollider2D cc) return d.magnitude <= radius + cc.WorldRadius;
-                Vector2 n = new Vector2(Mathf.Clamp(point.x, c.Center.x - e.x, c.Center.x + e.x), Mathf.Clamp(point.y, c.Center.y - e.y, c.Center.y + e.y));
-                return (n - point).magnitude <= radius;
-            }).ToArray();
         }
     }
 }
