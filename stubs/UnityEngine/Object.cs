@@ -155,9 +155,7 @@ namespace UnityEngine
         internal virtual bool IsEnabled { get { return true; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public bool CompareTag(string t) { return go.tag == t; }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
