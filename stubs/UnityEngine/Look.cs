@@ -6,10 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public class Sprite : Object { public Bounds bounds; }
-    public class Material : Object
-    {
-        public Material() { }
-    }
+    public class Material : Object { }
 
     public class Renderer : Component
     {

@@ -110,17 +110,18 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (Component c in components) if (c is T t && !c.destroyed) return t; return default(T); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>()
+        public T GetComponentInChildren<T>() { return FirstInChildren<T>(trans); }
+        static T FirstInChildren<T>(Transform t)
         {
-            List<T> found = new List<T>();
-            Collect(trans, found);
-            return found.FirstOrDefault();
-        }
-        static void Collect<T>(Transform t, List<T> found)
-        {
-            if (!t.gameObject.active) return;
-            found.AddRange(t.gameObject.GetComponents<T>());
-            foreach (Transform child in t.children.ToArray()) Collect(child, found);
+            if (!t.gameObject.active) return default(T);
+            T own = t.gameObject.GetComponent<T>();
+            if (own != null) return own;
+            foreach (Transform child in t.children)
+            {
+                T found = FirstInChildren<T>(child);
+                if (found != null) return found;
+            }
+            return default(T);
         }
 
         public bool CompareTag(string t) { return tag == t; }
