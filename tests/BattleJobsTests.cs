@@ -49,6 +49,8 @@ public class BattleJobsTests
 
     static int lane;
     static bool[] tutorials = new bool[6];
+    /// <summary>The five lanes, high then low, as screen points.</summary>
+    static readonly string[] lanePoints = { "540 1500", "329 1500", "751 1500", "118 1500", "962 1500", "540 540", "329 540", "751 540", "118 540", "962 540" };
 
     /// <summary>
     /// Plays on for the given seconds or until the result screen: holds the screen across the lanes, high and low (when touch),
@@ -57,7 +59,6 @@ public class BattleJobsTests
     static string Play(float seconds, bool touch = true)
     {
         string shown = "";
-        string[] lanes = { "540 1500", "329 1500", "751 1500", "118 1500", "962 1500", "540 540", "329 540", "751 540", "118 540", "962 540" };
         for (int i = 0; i < seconds && !Shown("ClearUI"); i++)
         {
             int panel = Enumerable.Range(0, 6).FirstOrDefault(p => Shown("TutorialPanel" + p), -1);
@@ -72,7 +73,7 @@ public class BattleJobsTests
                 string offer = Host.Run("wait 0.6", "show");
                 shown += offer + Host.Run("click Card" + (Line(offer, "CardTitle0") == "Warp" ? 1 : 0), "wait 0.6");
             }
-            else shown += Host.Run(touch ? "touch " + lanes[lane++ % lanes.Length] + " 1" : "wait 1");
+            else shown += Host.Run(touch ? "touch " + lanePoints[lane++ % lanePoints.Length] + " 1" : "wait 1");
         }
         return shown + Host.Show();
     }
@@ -150,7 +151,7 @@ public class BattleJobsTests
     public void B3_LevelUpOffersThreeCardsWhileTimeStopsAndThePickApplies()
     {
         Battle();
-        for (int i = 0; i < 60 && !Shown("CardPanel"); i++) Host.Run("touch " + new[] { "540 1500", "329 1500", "751 1500", "118 1500", "962 1500" }[i % 5] + " 1");
+        for (int i = 0; i < 60 && !Shown("CardPanel"); i++) Host.Run("touch " + lanePoints[i % 5] + " 1");
         string shown = Host.Show();
         Assert.Equal("SELECT A CARD!", Line(shown, "CardPanelTitle"));
         string[] titles = { Line(shown, "CardTitle0"), Line(shown, "CardTitle1"), Line(shown, "CardTitle2") };
