@@ -28,8 +28,9 @@ public class Tutorial_Ingame : MonoBehaviour
 
     private Transform prevParentTransform;
     public TutorialItem[] tutorialItems;
-    int sentenceMaxCount;
-    int sentenceCurrentCount;
+    // Kept per panel, so panels opened in the same frame each read their own sentences.
+    Dictionary<int, int> sentenceMaxCount = new Dictionary<int, int>();
+    Dictionary<int, int> sentenceCurrentCount = new Dictionary<int, int>();
 
     UnityAction action;
 
@@ -61,8 +62,8 @@ public class Tutorial_Ingame : MonoBehaviour
 
         // The count comes from text_kr only. text_en needs at least as many entries, or the
         // English branch indexes past its end.
-        sentenceMaxCount = tutorialItems[tutorialNumber].text_kr.Length;
-        sentenceCurrentCount = 0;
+        sentenceMaxCount[tutorialNumber] = tutorialItems[tutorialNumber].text_kr.Length;
+        sentenceCurrentCount[tutorialNumber] = 0;
 
         tutorialItems[tutorialNumber].tutorialPanel.SetActive(true);
         // Shows the first sentence at once, so a panel with a single sentence goes straight to
@@ -78,17 +79,17 @@ public class Tutorial_Ingame : MonoBehaviour
         StopAllCoroutines();
         if (SaveAndLoad.languageNum == 1) 
         {
-            StartCoroutine(TypeSentence(tutorialItems[tutorialNumber].tutorialText, tutorialItems[tutorialNumber].text_kr[sentenceCurrentCount]));
+            StartCoroutine(TypeSentence(tutorialItems[tutorialNumber].tutorialText, tutorialItems[tutorialNumber].text_kr[sentenceCurrentCount[tutorialNumber]]));
         } 
         else 
         {
-                StartCoroutine(TypeSentence(tutorialItems[tutorialNumber].tutorialText, tutorialItems[tutorialNumber].text_en[sentenceCurrentCount]));
+                StartCoroutine(TypeSentence(tutorialItems[tutorialNumber].tutorialText, tutorialItems[tutorialNumber].text_en[sentenceCurrentCount[tutorialNumber]]));
         }
 
-        sentenceCurrentCount++;
+        sentenceCurrentCount[tutorialNumber]++;
         // With 3 sentences, the third call shows index 2, the count becomes 3, and the panel ends
         // while that sentence is still typing.
-        if(sentenceCurrentCount >= sentenceMaxCount)  EndOfSentence(tutorialNumber);
+        if(sentenceCurrentCount[tutorialNumber] >= sentenceMaxCount[tutorialNumber])  EndOfSentence(tutorialNumber);
     }
 
 

@@ -304,6 +304,26 @@ public class BattleJobsTests
         Assert.Equal(GameObject.Find("Canvas").transform, GameObject.Find("TowerSkillUI0").transform.parent);
     }
 
+    [Fact]
+    public void TwoTutorialPanelsOpenedInOneFrameEachReadAndCloseOnTheirOwnTaps()
+    {
+        Host.Start();
+        Host.Run("click StartButton", "wait 8", "click TutorialNext0", "wait 0.1", "click TutorialNext0");
+        Assert.False(Shown("TutorialPanel0"));
+        Game().SetExp(8);
+        Game().TakePlayerDamage(1);
+        foreach (int panel in new[] { 3, 2 })
+        {
+            string shown = Host.Run("wait 0.3", "click TutorialNext" + panel, "wait 2", "show");
+            Assert.Equal(panel == 2 ? "A full bar lets you pick a card." : "When its HP runs out, the battle is lost.", Line(shown, "TutorialText" + panel));
+            Assert.Equal(0f, Time.timeScale);
+            Host.Run("click TutorialNext" + panel);
+            Assert.False(Shown("TutorialPanel" + panel));
+        }
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
     // ---- B9 pause ----
 
     [Fact]
