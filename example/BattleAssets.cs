@@ -87,7 +87,7 @@ public static partial class Assets
         // sweeps just above the base, where the melee enemies stand, 2 where the shooters stand, 1 between ----
         Satellites = new GameObject[8];
         RadialAttackSatellite ignite = Satellite<RadialAttackSatellite>(0, 1);
-        ignite.bulletType = "SatelliteBullet"; ignite.shootPos = Muzzles(ignite.transform, 0f);
+        ignite.bulletType = "SatelliteBullet"; ignite.shootPos = Muzzles(ignite.transform, 0f); ignite.rotateSpeed = 0.25f; ignite.damagePercent = 0.3f;
         RadialAttackSatellite wave = Satellite<RadialAttackSatellite>(1, 2);
         wave.bulletType = "SatelliteBullet"; wave.shootPos = Muzzles(wave.transform, -20f, 0f, 20f); wave.homing = true;
         Satellite<MineSatellite>(2, 0).mineType = "Mine";
