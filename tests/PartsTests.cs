@@ -25,6 +25,11 @@ public class PartsTests
         // A divisor with the larger unit scales the quotient down to unit 0.
         Assert.Equal(0.001, (double)(new Money(1, "A") / new Money(1, "B")), 6);
         Assert.Equal(new Money(0), new Money(5, "C") - new Money(5, "C"));
+        // A zero divisor gives an infinite amount, and does not hang.
+        var quotient = System.Threading.Tasks.Task.Run(() => (double)(new Money(5) / new Money(0)));
+        Assert.True(quotient.Wait(2000) && double.IsPositiveInfinity(quotient.Result));
+        // Conversion to double keeps the whole range.
+        Assert.Equal(2e39, (double)new Money(2, 13), 1e25);
     }
 
     [Fact]
@@ -68,6 +73,7 @@ public class PartsTests
         Assert.False(new Money(3, "C").ToInt32().valid);
         Assert.False(new Money(-3, "C").ToInt32().valid);
         Assert.True(new Money(3, "C").ToInt64().valid);
+        Assert.Equal(1500000000000000000L, new Money(1.5, "F").ToInt64().value);
     }
 
     // ---- P2 ObjectPooler ----

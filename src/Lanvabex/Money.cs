@@ -45,7 +45,8 @@ namespace Lanvabex
 
         /// <summary>
         /// Zero always has unit 0. Small amounts are only shifted down while unit &gt; 0, so
-        /// fractions at unit 0 stay as they are and unit never goes below 0.
+        /// fractions at unit 0 stay as they are and unit never goes below 0. An infinite value,
+        /// as from a zero divisor, stays as it is.
         /// </summary>
         private void SetMoney()
         {
@@ -64,7 +65,7 @@ namespace Lanvabex
                 unit -= 1;
             }
 
-            while (System.Math.Abs(value) >= 1000)
+            while (System.Math.Abs(value) >= 1000 && !double.IsInfinity(value))
             {
                 value /= 1000;
                 unit += 1;
@@ -136,7 +137,7 @@ namespace Lanvabex
         {
             if (this > long.MaxValue || this < long.MinValue)
                 return new MoneyToInt64(false, 0);
-            else return new MoneyToInt64(true, (long)(value * Mathf.Pow(1000, unit)));
+            else return new MoneyToInt64(true, (long)(value * System.Math.Pow(1000, unit)));
         }
 
         public struct MoneyToInt32
@@ -248,7 +249,7 @@ namespace Lanvabex
         /// <summary> 유닛 단위 표시숫자 -> 수치 표시 숫자 </summary>
         public static explicit operator double(Money money)
         {
-            return money.value * Mathf.Pow(1000, money.unit);
+            return money.value * System.Math.Pow(1000, money.unit);
         }
 
         public static implicit operator Money(string value)
