@@ -212,6 +212,6 @@ public class CardInfoManager : MonoBehaviour
         int averageLevel = (int)((maxWeaponLevel + maxTowerLevel) * 0.5f);
         PlayerWeapon weapon = (PlayerWeapon)weapons[0];
 
-        return weapon.damage * (1.0f + abilityIncreaseAmount[averageLevel]) * (1.0f + (UpgradeManager.upgrade_weaponDamage + UpgradeManager.upgrade_towerAbility) * 0.5f);
+        return weapon.damage * (1.0f + currentAbilityIncreaseAmount[averageLevel]) * (1.0f + (UpgradeManager.upgrade_weaponDamage + UpgradeManager.upgrade_towerAbility) * 0.5f);
     }
 }

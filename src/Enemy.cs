@@ -318,7 +318,7 @@ public class Enemy : MonoBehaviour, IPooledObject {
 
             buff.transform.parent = null;
             buff.SetActive(false);
-            buffList.Clear();
+            buffList.Remove(buff);
         }
     }
     public void ActivateAttackDelayBuff(float addTime, float buffAmount) {
@@ -357,7 +357,7 @@ public class Enemy : MonoBehaviour, IPooledObject {
 
             buff.transform.parent = null;
             buff.SetActive(false);
-            buffList.Clear();
+            buffList.Remove(buff);
         }
     }
 

@@ -19,7 +19,7 @@ public class MeleeEnemy : Enemy {
     public float attackSpeed = 5f;
 
     public override void OnObjectSpawn() {
-        base.OnObjectSpawn(); maxY = minimumGoalY + 0.25f;
+        base.OnObjectSpawn(); maxY = minimumGoalY + 0.25f; cantAttack = false;
         StartCoroutine(MovePosition());
     }
     IEnumerator MovePosition() {

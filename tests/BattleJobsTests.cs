@@ -47,6 +47,13 @@ public class BattleJobsTests
 
     static Enemy[] Foes() { return GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<Enemy>()).ToArray(); }
 
+    /// <summary>Draws from the enemy pool, as the spawner does, until it hands this dead enemy out again.</summary>
+    static void Respawn(Enemy e)
+    {
+        ObjectPooler pool = GameObject.Find("EnemyObjectPooler").GetComponent<ObjectPooler>();
+        for (int i = 0; i < 9 && !e.gameObject.activeSelf; i++) pool.GetPooledObject(e.name.Replace("(Clone)", ""), new Vector3(e.transform.position.x, 6f, 0f), Quaternion.identity);
+    }
+
     static int lane;
     static bool[] tutorials = new bool[6];
     /// <summary>The five lanes, high then low, as screen points.</summary>
@@ -231,7 +238,7 @@ public class BattleJobsTests
         Assert.Equal(before + gold, DataManager.Instance.currentGold);
         Assert.Equal("0", Line(shown, "GoldText"));
 
-        shown = Host.Run("wait 300", "show");
+        shown = Play(300, false);
         Assert.Equal("WIN", Line(shown, "ClearTitle"));
         Assert.False(Shown("ContinueButton"));
         Assert.True(Shown("VideoButton"));
@@ -554,9 +561,52 @@ public class BattleJobsTests
     }
 
     [Fact]
+    public void BuffParticlesLeaveWithTheirEnemyWhicheverBuffEndsFirst()
+    {
+        Battle(d => d.upgradeLevel[0] = 1000);
+        Host.Run("wait 6");
+        Game().spawner.StopAllCoroutines();
+        Enemy[] two = Foes().Where(e => !e.notBuffed).Take(2).ToArray();
+        // The first one's power buff ends first, the second one's quickening; both die with the other buff on.
+        two[0].ActivateDamageBuff(1f, 0.5f);
+        two[0].ActivateAttackDelayBuff(9f, 0.3f);
+        two[1].ActivateAttackDelayBuff(1f, 0.3f);
+        two[1].ActivateDamageBuff(9f, 0.5f);
+        Host.Run("wait 1.5");
+        ParticleSystem[] left = two.Select(e => e.gameObject.GetComponentInChildren<ParticleSystem>()).ToArray();
+        Assert.All(left, p => Assert.NotNull(p));
+        foreach (Enemy e in two) { e.TakeDamage(GameManager.bigNumber); Respawn(e); }
+        Assert.All(two, e => Assert.True(e.gameObject.activeSelf));
+        Assert.All(left, p => Assert.True(p.transform.parent == null && !p.gameObject.activeSelf));
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void MeleeEnemyKilledWhilePushedBackAttacksAgainAfterItsRespawn()
+    {
+        Battle(d => d.upgradeLevel[0] = 1000);
+        MeleeEnemy melee = null;
+        for (int i = 0; i < 60 && melee == null; i++)
+        {
+            Host.Run("wait 0.5");
+            melee = Foes().OfType<MeleeEnemy>().FirstOrDefault(e => !e.boss && e.transform.position.y < e.minimumGoalY + 0.25f);
+        }
+        melee.KnockBack(1f);
+        Host.Run("wait 0.1");
+        melee.TakeDamage(GameManager.bigNumber);
+        Respawn(melee);
+        while (Shown("CardPanel")) Host.Run("wait 0.6", "click Card0", "wait 0.6");
+        // Back in its band, it lunges at the base again.
+        float lowest = 9f;
+        for (int i = 0; i < 300 && lowest > -3.5f; i++) { Host.Run("wait 0.05"); lowest = Mathf.Min(lowest, melee.transform.position.y); }
+        Assert.True(lowest <= -3.5f);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
     public void BombNukeAndWarpCardsActWhenPicked()
     {
-        Battle();
+        Battle(d => { d.weaponCardLevel[0] = 3; d.towerCardLevel[0] = 3; });
         // Only these three cards are left to offer: the others are at their max level.
         int[] levels = (int[])typeof(CardManager).GetField("currentCardLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Cards());
         for (int c = 0; c < 34; c++) if (c != 32) levels[c] = Assets.Cards[c].maxLevel;
@@ -572,6 +622,8 @@ public class BattleJobsTests
         Lanvabex.Money gold = Game().currentStageGetMoney;
         pick("Bomb");
         GameObject bomb = GameObject.FindObjectsOfType<Bullet>().First(b => b.name.StartsWith("Bomb")).gameObject;
+        // 40 times the average damage, with the full bonus of level 3 (+51%).
+        Assert.Equal(Assets.Weapons[0].damage * 1.51f * 40f, bomb.GetComponent<Bullet>().bulletDamage, 2);
         Host.Run("wait 2");
         Assert.False(bomb.activeSelf);
         Assert.True(Game().currentStageGetMoney > gold);
