@@ -1242,7 +1242,7 @@ public class GameManager : MonoBehaviour
             case 2:
                 // Instant reload is refused while the clip is full, so the cooldown is not spent
                 // on it.
-                if (currentReloadedBullet == bulletReloadedUIs.Count)
+                if (bulletReloadedUIs[bulletReloadedUIs.Count - 1].gameObject.activeSelf)
                 {
                     return;
                 }

@@ -68,9 +68,9 @@ public class HealerEnemy : Enemy {
                         else
                             enemyScripts.currentHp = enemyScripts.currentHp + (enemyScripts.finalMaxHp * healAmount * 0.14f);
                         enemyScripts.SetHpBar();
-                        GameObject buff = particleObjectPooler.GetPooledObject("buff0", transform.position, Quaternion.identity);
+                        GameObject buff = particleObjectPooler.GetPooledObject("buff0", enemies[i].transform.position, Quaternion.identity);
                         ParticleSystem particleBuff = buff.GetComponent<ParticleSystem>();
-                        SpriteRenderer bodySp = FindDescendentTransform(transform, "body").GetComponent<SpriteRenderer>();
+                        SpriteRenderer bodySp = FindDescendentTransform(enemies[i].transform, "body").GetComponent<SpriteRenderer>();
                         var editableShape = particleBuff.shape;
                         editableShape.radius = bodySp.bounds.size.x * 0.5f;
                         particleObjectPooler.DisableParticleSystem(buff, 1f);

@@ -126,7 +126,7 @@ public class UpgradeManager : MonoBehaviour
                 SetUpgradeExplanationText();
                 ResetShopText();
 
-                // Each tree-speed purchase adds one worker, up to the cap.
+                // Each tree-speed purchase adds one worker, up to the cap, once the tree has a level.
                 if (num == 6) InstantiatePlanetWorker();
             }
             else
@@ -262,7 +262,7 @@ public class UpgradeManager : MonoBehaviour
 
     private void InstantiatePlanetWorker()
     {
-        if (planetWorkerNumber > 15) return;
+        if (planetWorkerNumber > 15 || DataManager.Instance.treeLevel <= 0) return;
 
         Instantiate(planetWorker, new Vector3(Random.Range(-2.5f, 2.5f), Random.Range(-1.8f, -1.45f), 0), Quaternion.identity, backgrounds);
         planetWorkerNumber++;
