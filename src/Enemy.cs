@@ -156,6 +156,10 @@ public class Enemy : MonoBehaviour, IPooledObject {
     }
 
     public virtual void TakeDamage(float damage) {
+        // An enemy already back in its pool takes no more hits, so a list gathered before a boss
+        // clears the field pays nobody twice.
+        if (!gameObject.activeSelf)
+            return;
         // The trash debuff amplifies the hit, then flat defense is subtracted, and every hit deals
         // at least 1. Example: 50 with trash 0.5 and DP 20 deals 55. A hit of 10 against DP 20
         // deals 1.

@@ -200,7 +200,6 @@ public class BattleJobsTests
     public void B5_TowersShootPassivesApplyAndEachActiveSkillFires()
     {
         int[][] sets = { new[] { 0, 1, 2, 4 }, new[] { 11, 13, 14, 15 } };
-        string[][] sounds = { new[] { "powerUp", "skill_weaponReload", "skill_rocket", "skill_fireworks" }, new[] { "skill_heal", "skill_shield", "blackhole", "wind" } };
         for (int s = 0; s < 2; s++)
         {
             Battle(d => Equip(d, sets[s]));
@@ -640,6 +639,19 @@ public class BattleJobsTests
         Assert.Equal(1f, GameObject.Find("MapFG").GetComponent<Image>().fillAmount);
         Assert.Contains("warning", shown);
         Assert.Contains(Foes(), e => e.boss);
+
+        // A nuke that kills the boss: the boss's end clears the field, and each other enemy dies and pays once.
+        levels[31] = 0;
+        Game().spawner.StopAllCoroutines();
+        ObjectPooler pool = GameObject.Find("EnemyObjectPooler").GetComponent<ObjectPooler>();
+        for (int i = 0; i < 4; i++) pool.GetPooledObject("Melee", new Vector3(i - 1.5f, 3f, 0f), Quaternion.identity);
+        Enemy[] field = Foes();
+        field.First(e => e.boss).currentHp = 1f;
+        pick("Nuke");
+        shown = Host.Run("wait 3", "show");
+        int deaths = Line(shown, "sounds").Split(", ").Where(s => s.StartsWith("enemyNormalDeath") || s.StartsWith("enemyTrashDeath") || s.StartsWith("boxDeath"))
+            .Sum(s => s.Contains(" x") ? int.Parse(s.Substring(s.IndexOf(" x") + 2)) : 1);
+        Assert.Equal(field.Count(e => !e.boss), deaths);
         Assert.Equal(0, Engine.ErrorCount);
     }
 }
