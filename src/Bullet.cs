@@ -78,7 +78,7 @@ public class Bullet : MonoBehaviour {
         // Slow and knockback come before the damage, so an enemy that dies resets them in its
         // OnDisable.
         if (makeSlow > 0f)
-            enemy.StickyState(enemy.speed * (1f - makeSlow));
+            enemy.StickyState(enemy.originalSpeed * (1f - enemy.cardManager.card_enemyMoveSlow) * (1f - makeSlow));
         if (makeKnockback > 0f) {
             SoundManager.Instance.KnockbackSound();
             enemy.KnockBack(makeKnockback);
