@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The battle's jobs (shared/JOBS.md B1–B9), started from the main screen as a player starts them, then
+/// The battle's jobs, started from the main screen as a player starts them, then
 /// the rules and branches they rest on.
 /// </summary>
 public class BattleJobsTests
@@ -85,7 +85,7 @@ public class BattleJobsTests
         return shown + Host.Show();
     }
 
-    // ---- B1 a stage ----
+    // ---- a stage ----
 
     [Fact]
     public void B1_StageWonBringsTheBossThenHomeBanksAndAdvances()
@@ -131,7 +131,7 @@ public class BattleJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- B2 shooting ----
+    // ---- shooting ----
 
     [Fact]
     public void B2_HoldingTheScreenFiresTheClipWhichReloadsAndKillsPay()
@@ -152,7 +152,7 @@ public class BattleJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- B3 level-up cards ----
+    // ---- level-up cards ----
 
     [Fact]
     public void B3_LevelUpOffersThreeCardsWhileTimeStopsAndThePickApplies()
@@ -175,7 +175,7 @@ public class BattleJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- B4 satellites ----
+    // ---- satellites ----
 
     [Fact]
     public void B4_SatellitesOrbitRestAndAct()
@@ -194,7 +194,7 @@ public class BattleJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- B5 towers ----
+    // ---- towers ----
 
     [Fact]
     public void B5_TowersShootPassivesApplyAndEachActiveSkillFires()
@@ -219,7 +219,7 @@ public class BattleJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- B6 continue ----
+    // ---- continue ----
 
     [Fact]
     public void B6_ContinueAfterAWinFromStage10BanksAndRunsOnUntilDeath()
@@ -246,7 +246,7 @@ public class BattleJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- B7 bonus gold ad ----
+    // ---- bonus gold ad ----
 
     [Fact]
     public void B7_VideoButtonMultipliesTheUnbankedGold()
@@ -267,7 +267,7 @@ public class BattleJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- B8 battle tutorial ----
+    // ---- battle tutorial ----
 
     [Fact]
     public void B8_FirstStageRunsTheTutorialPanelsPausingAndResuming()
@@ -330,7 +330,7 @@ public class BattleJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- B9 pause ----
+    // ---- pause ----
 
     [Fact]
     public void B9_BackKeyOrPauseButtonPausesAndBackToMainEndsTheRun()

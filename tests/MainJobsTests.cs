@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The main screen's jobs (shared/JOBS.md M1–M13), run from the example's scene 0 as a player runs them,
+/// The main screen's jobs, run from the example's scene 0 as a player runs them,
 /// then the rules and error paths they rest on.
 /// </summary>
 public class MainJobsTests
@@ -45,7 +45,7 @@ public class MainJobsTests
 
     static int Active(string name) { return GameObject.FindObjectsOfType<Transform>().Count(t => t.name == name); }
 
-    // ---- M1 save and load ----
+    // ---- save and load ----
 
     [Fact]
     public void M1_ProgressSurvivesQuitAndStart()
@@ -67,7 +67,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M2 main screen ----
+    // ---- main screen ----
 
     [Fact]
     public void M2_MainScreenShowsProgressReviewAndTabs()
@@ -101,7 +101,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M3 start a battle ----
+    // ---- start a battle ----
 
     [Fact]
     public void M3_StartButtonBoardsSavesAndLoadsTheBattle()
@@ -118,7 +118,7 @@ public class MainJobsTests
 
     static MainManager Manager() { return GameObject.Find("MainManager").GetComponent<MainManager>(); }
 
-    // ---- M4 free gems for an ad ----
+    // ---- free gems for an ad ----
 
     [Fact]
     public void M4_GemAdRewardsAndStartsTheCooldown()
@@ -142,7 +142,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M5 supply box ----
+    // ---- supply box ----
 
     [Fact]
     public void M5_SupplyBoxCreditsEachCardAndListsThem()
@@ -166,7 +166,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M6 cards ----
+    // ---- cards ----
 
     [Fact]
     public void M6_CardsUpgradeEquipAndBuyASlot()
@@ -203,7 +203,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M7 upgrades and workers ----
+    // ---- upgrades and workers ----
 
     [Fact]
     public void M7_UpgradesCostMoreEachLevelAndAddWorkers()
@@ -236,7 +236,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M8 gold tree ----
+    // ---- gold tree ----
 
     [Fact]
     public void M8_TreeGrowsAlsoWhileAwayAndHarvests()
@@ -253,7 +253,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M9 fish boost ----
+    // ---- fish boost ----
 
     [Fact]
     public void M9_FishAdBoostsTheTree()
@@ -275,7 +275,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M10 options ----
+    // ---- options ----
 
     [Fact]
     public void M10_OptionsPauseSwitchSoundAndQuit()
@@ -296,7 +296,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M11 leaderboard ----
+    // ---- leaderboard ----
 
     [Fact]
     public void M11_RankPostsTheStageAndShowsTheBoard()
@@ -311,7 +311,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M12 main tutorial ----
+    // ---- main tutorial ----
 
     [Fact]
     public void M12_TutorialLeadsFromTheFirstBoxToTheHarvest()
@@ -350,7 +350,7 @@ public class MainJobsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- M13 sound ----
+    // ---- sound ----
 
     [Fact]
     public void M13_MenuMusicFadesIntoBattleMusic()

@@ -6,12 +6,12 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The parts every job rests on (shared/JOBS.md P1–P5): Money, ObjectPooler, CardInfoManager,
+/// The parts every job rests on: Money, ObjectPooler, CardInfoManager,
 /// DrawCircleLine and EventManagerController.
 /// </summary>
 public class PartsTests
 {
-    // ---- P1 Money ----
+    // ---- Money ----
 
     [Fact]
     public void MoneyArithmeticCarriesAcrossUnits()
@@ -76,7 +76,7 @@ public class PartsTests
         Assert.Equal(1500000000000000000L, new Money(1.5, "F").ToInt64().value);
     }
 
-    // ---- P2 ObjectPooler ----
+    // ---- ObjectPooler ----
 
     class Spawned : MonoBehaviour, IPooledObject
     {
@@ -132,7 +132,7 @@ public class PartsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- P3 CardInfoManager ----
+    // ---- CardInfoManager ----
 
     [Fact]
     public void CardTablesByLevel()
@@ -155,7 +155,7 @@ public class PartsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- P4 DrawCircleLine ----
+    // ---- DrawCircleLine ----
 
     [Fact]
     public void CircleLinePointsOfEllipse()
@@ -187,7 +187,7 @@ public class PartsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    // ---- P5 EventManagerController ----
+    // ---- EventManagerController ----
 
     [Fact]
     public void ClicksIgnoredWhileEventSystemOff()
