@@ -61,13 +61,13 @@ namespace Lanvabex
                 if (unit == 0)
                     return;
 
-                value *= 1000;
+                value *= UnitRate;
                 unit -= 1;
             }
 
-            while (System.Math.Abs(value) >= 1000 && !double.IsInfinity(value))
+            while (System.Math.Abs(value) >= UnitRate && !double.IsInfinity(value))
             {
-                value /= 1000;
+                value /= UnitRate;
                 unit += 1;
             }
         }
@@ -100,9 +100,9 @@ namespace Lanvabex
 
             string str = string.Empty;
             // Bijective base 26: 53 gives "A" here and "B" from the recursion, so "BA".
-            str = (char)((unit - 1) % 26 + 65) + str;
-            if ((unit - 1) / 26 > 0)
-                str = GetUnitString((unit - 1) / 26) + str;
+            str = (char)((unit - 1) % AlphabetNumber + 65) + str;
+            if ((unit - 1) / AlphabetNumber > 0)
+                str = GetUnitString((unit - 1) / AlphabetNumber) + str;
 
             return str;
         }
@@ -117,7 +117,7 @@ namespace Lanvabex
 
             for(int i = 0; i < chars.Length; ++i)
             {
-                unit += (chars[i] - 64u) * (uint)(int)Mathf.Pow(26, chars.Length - i - 1);
+                unit += (chars[i] - 64u) * (uint)(int)Mathf.Pow(AlphabetNumber, chars.Length - i - 1);
             }
 
             return unit;
@@ -129,7 +129,7 @@ namespace Lanvabex
         {
             if (this > int.MaxValue || this < int.MinValue)
                 return new MoneyToInt32(false, 0);
-            else return new MoneyToInt32(true, (int)(value * Mathf.Pow(1000, unit)));
+            else return new MoneyToInt32(true, (int)(value * Mathf.Pow(UnitRate, unit)));
         }
 
         /// <summary> long형으로 변환, long형 범위를 벗어날 경우 .valid가 false리턴 </summary>
@@ -137,7 +137,7 @@ namespace Lanvabex
         {
             if (this > long.MaxValue || this < long.MinValue)
                 return new MoneyToInt64(false, 0);
-            else return new MoneyToInt64(true, (long)(value * System.Math.Pow(1000, unit)));
+            else return new MoneyToInt64(true, (long)(value * System.Math.Pow(UnitRate, unit)));
         }
 
         public struct MoneyToInt32
@@ -249,7 +249,7 @@ namespace Lanvabex
         /// <summary> 유닛 단위 표시숫자 -> 수치 표시 숫자 </summary>
         public static explicit operator double(Money money)
         {
-            return money.value * System.Math.Pow(1000, money.unit);
+            return money.value * System.Math.Pow(UnitRate, money.unit);
         }
 
         public static implicit operator Money(string value)
