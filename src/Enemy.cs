@@ -266,12 +266,12 @@ public class Enemy : MonoBehaviour, IPooledObject {
     /// at 20 units/s. The floor stops the tail from crawling.
     /// </summary>
     public virtual IEnumerator KnockBackExcution(float knockbackAmount) {
-        float tempVal = knockbackAmount;
+        float remainingKnockback = knockbackAmount;
 
-        while (tempVal > 0f) {
-            float interpolation = Mathf.Pow(Mathf.Max(tempVal, 0.5f), 1.5f);
+        while (remainingKnockback > 0f) {
+            float interpolation = Mathf.Pow(Mathf.Max(remainingKnockback, 0.5f), 1.5f);
             transform.Translate(Vector3.up * Time.deltaTime * interpolation * 2.5f);
-            tempVal -= Time.deltaTime * interpolation * 2.5f;
+            remainingKnockback -= Time.deltaTime * interpolation * 2.5f;
             yield return null;
         }
     }
@@ -370,27 +370,27 @@ public class Enemy : MonoBehaviour, IPooledObject {
     /// matches. The root itself is never tested.
     /// </summary>
     public Transform FindDescendentTransform(Transform searchTransform, string descendantName) {
-        Transform destroyTransform = null;
+        Transform foundTransform = null;
         int childCount = searchTransform.childCount;
         for (int i = 0; i < childCount; i++) {
             Transform childTransform = searchTransform.GetChild(i);
             if (childTransform.name == descendantName || childTransform.childCount > 0) {
                 if (childTransform.name != descendantName && childTransform.childCount > 0) {
-                    Transform tempTransform = FindDescendentTransform(childTransform, descendantName);
-                    if (tempTransform == null) {
+                    Transform childMatch = FindDescendentTransform(childTransform, descendantName);
+                    if (childMatch == null) {
                         continue;
                     }
                     else {
-                        destroyTransform = tempTransform;
+                        foundTransform = childMatch;
                         break;
                     }
                 }
                 else {
-                    destroyTransform = childTransform;
+                    foundTransform = childTransform;
                     break;
                 }
             }
         }
-        return destroyTransform;
+        return foundTransform;
     }
 }

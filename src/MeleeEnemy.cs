@@ -90,12 +90,12 @@ public class MeleeEnemy : Enemy {
     }
 
     public override IEnumerator KnockBackExcution(float knockbackAmount) {
-        float tempVal = knockbackAmount;
+        float remainingKnockback = knockbackAmount;
 
-        while (tempVal > 0f) {
-            float interpolation = Mathf.Pow(Mathf.Max(tempVal, 0.5f), 1.5f);
+        while (remainingKnockback > 0f) {
+            float interpolation = Mathf.Pow(Mathf.Max(remainingKnockback, 0.5f), 1.5f);
             transform.Translate(Vector3.up * Time.deltaTime * interpolation * 2.5f);
-            tempVal -= Time.deltaTime * interpolation * 2.5f;
+            remainingKnockback -= Time.deltaTime * interpolation * 2.5f;
             yield return null;
         }
         // Attacks are allowed again once the push finishes. Walking has already restarted through
