@@ -256,15 +256,15 @@ public class GameManager : MonoBehaviour
                 if (towers[DataManager.Instance.selectedTowerNum[i]].isActive)
                 {
                     // Copies the loop index so each button's listener keeps its own tower slot.
-                    int tempVal = i;
-                    towerSkillButton[tempVal].onClick.AddListener
+                    int towerPos = i;
+                    towerSkillButton[towerPos].onClick.AddListener
                     (() =>
                     {
-                        SetActiveTowerSkillButton(DataManager.Instance.selectedTowerNum[tempVal], tempVal);
+                        SetActiveTowerSkillButton(DataManager.Instance.selectedTowerNum[towerPos], towerPos);
                     }
                     );
-                    towerSkill_maxCoolTime[tempVal] = towers[DataManager.Instance.selectedTowerNum[tempVal]].coolTime;
-                    StartCoroutine(TowerSkill_CoolTimeIncreaser(tempVal));
+                    towerSkill_maxCoolTime[towerPos] = towers[DataManager.Instance.selectedTowerNum[towerPos]].coolTime;
+                    StartCoroutine(TowerSkill_CoolTimeIncreaser(towerPos));
                 }
                 else
                 {
@@ -675,7 +675,7 @@ public class GameManager : MonoBehaviour
     public void SetIngameText()
     {
         currentStageText.text = "LV." + (DataManager.Instance.currentStage + 1);
-        currentGetGoldText.text = string.Empty + currentStageGetMoney.ToString();
+        currentGetGoldText.text = currentStageGetMoney.ToString();
         currentGetBoxText.text = string.Empty + getBoxFromThisStage;
     }
 
@@ -689,7 +689,7 @@ public class GameManager : MonoBehaviour
         }
 
         hpBar.fillAmount = currentBaseHp / GetFinalBaseMaxHP();
-        currentBaseHpText.text = string.Empty + currentBaseHp.ToString("0") + "/" + GetFinalBaseMaxHP().ToString("0");
+        currentBaseHpText.text = currentBaseHp.ToString("0") + "/" + GetFinalBaseMaxHP().ToString("0");
 
         if (cardManager.card_weaponDamageUpWhenBaseHpLow > 0)
         {
@@ -1063,7 +1063,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        clearGetGoldText.text = string.Empty + currentStageGetMoney.ToString();
+        clearGetGoldText.text = currentStageGetMoney.ToString();
 
         //APPLY TUTORIAL 1 BOX
         if (DataManager.Instance.tutorialOrder == 0)
@@ -1113,7 +1113,7 @@ public class GameManager : MonoBehaviour
         // Multiplies whatever gold has not yet been banked.
         currentStageGetMoney = (Money)multipleVideoBenefit * currentStageGetMoney;
         watchVideoButton.SetActive(false);
-        clearGetGoldText.text = string.Empty + currentStageGetMoney.ToString();
+        clearGetGoldText.text = currentStageGetMoney.ToString();
         clearGetGoldText.color = Color.yellow;
     }
 
@@ -1598,17 +1598,16 @@ public class GameManager : MonoBehaviour
 
     public float IncreaseEnemyAbilityByTheme()
     {
-        int caseNumber = 0;
         // The theme tier rises every 5 stages, with an extra 3 tiers every 40 stages. Stage 45
         // gives 9 + 3 = 12 tiers, which is 2.4 at ratio 0.2.
-        caseNumber = (int)(DataManager.Instance.currentStage / 5) + ((int)(DataManager.Instance.currentStage / 40) * 3);
-        return caseNumber * enemyStrengthIncreaseByThemeRatio;
+        int themeTier = DataManager.Instance.currentStage / 5 + (DataManager.Instance.currentStage / 40 * 3);
+        return themeTier * enemyStrengthIncreaseByThemeRatio;
     }
 
     public float IncreaseEnemyAttackAbilityByCycle()
     {
         // Adds 0.8 per full cycle of 40 stages, so stage 85 gives 1.6.
-        return ((int)(DataManager.Instance.currentStage / 40)) * 0.8f;
+        return (DataManager.Instance.currentStage / 40) * 0.8f;
     }
 
 

@@ -60,16 +60,16 @@ public class Spawner : MonoBehaviour {
 
         // Integer division gives one extra mini-boss per 40 stages: stages 0 to 39 get none, and
         // stages 40 to 79 get one.
-        int temp = (int)(DataManager.Instance.currentStage / 40);
-        if (temp > 0) {
-            StartCoroutine(SpawnSpecialMini(temp));
+        int specialMiniSpawnNumber = DataManager.Instance.currentStage / 40;
+        if (specialMiniSpawnNumber > 0) {
+            StartCoroutine(SpawnSpecialMini(specialMiniSpawnNumber));
         }
     }
 
     void IncreaseBoxSpawnAbilityWhenItisBeginning() {
         // The factor is 1.3 at stage 0 (0.25 becomes 0.325), falls by 0.03 per stage and stays at
         // 1 from stage 10 on.
-        boxSpawnProbability = boxSpawnProbability * Mathf.Max((1.3f - ((float)(DataManager.Instance.currentStage) * 0.03f)), 1);
+        boxSpawnProbability = boxSpawnProbability * Mathf.Max((1.3f - (DataManager.Instance.currentStage * 0.03f)), 1);
         //boxSpawnTime는 건드리지 않는다.
     }
 
