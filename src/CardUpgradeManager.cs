@@ -266,7 +266,7 @@ public class CardUpgradeManager : MonoBehaviour
                     // For example, 3 copies held against 5 required gives a fill of 0.6. Holding
                     // more than required gives a value above 1. A required count of 0 would divide
                     // by zero.
-                    cardRef[i].cardPossessGuage.fillAmount = (float)cardCurrentPossessNumber[i] / (float)CardInfoManager.Instance.needCardNumber[cardLevel[i]];
+                    cardRef[i].cardPossessGuage.fillAmount = (float)cardCurrentPossessNumber[i] / CardInfoManager.Instance.needCardNumber[cardLevel[i]];
                     // The "New" badge shows until the card's info panel has been opened once, at
                     // which point OpenCardInfo sets the not-new flag.
                     cardRef[i].newCard.SetActive(!DataManager.Instance.notNewWeaponcard[i]);
@@ -276,7 +276,7 @@ public class CardUpgradeManager : MonoBehaviour
                     towerUpgradePrice[i] = CardInfoManager.Instance.needGoldAmountForTower[cardLevel[i]];
                     cardRef[i].priceText.text = towerUpgradePrice[i].ToString();
                     cardRef[i].cardPossessText.text = string.Empty + cardCurrentPossessNumber[i] + "/" + CardInfoManager.Instance.needCardNumberForTower[cardLevel[i]];
-                    cardRef[i].cardPossessGuage.fillAmount = (float)cardCurrentPossessNumber[i] / (float)CardInfoManager.Instance.needCardNumberForTower[cardLevel[i]];
+                    cardRef[i].cardPossessGuage.fillAmount = (float)cardCurrentPossessNumber[i] / CardInfoManager.Instance.needCardNumberForTower[cardLevel[i]];
                     cardRef[i].newCard.SetActive(!DataManager.Instance.notNewTowercard[i]);
                 }
                 cardRef[i].cardImage.sprite = cardRef[i].cardInfo.sprite;
@@ -317,7 +317,7 @@ public class CardUpgradeManager : MonoBehaviour
         {
             // A per-iteration copy of the loop variable, so each lambda captures its own card
             // index rather than the shared i.
-            int tempVar = i;
+            int cardIndex = i;
             // Locked cards have no buttons bound yet. AddButtonListener wires them when AddCard
             // unlocks them.
             if (weaponCardRef[i].cardButton != null)
@@ -325,22 +325,22 @@ public class CardUpgradeManager : MonoBehaviour
                 // Only the card button's listeners are cleared here. The info, use and upgrade
                 // buttons are added to without clearing.
                 weaponCardRef[i].cardButton.onClick.RemoveAllListeners();
-                weaponCardRef[i].cardButton.onClick.AddListener(() => OpenCardSettingPanel(weaponCardRef[tempVar].cardSetting, tempVar, true));
-                weaponCardRef[i].infoButton.onClick.AddListener(() => OpenCardInfo(true, tempVar));
-                weaponCardRef[i].upgradeButton.onClick.AddListener(() => OpenCardInfo(true, tempVar));
-                weaponCardRef[i].useButton.onClick.AddListener(() => ReadyToChangeEquippedCard(true, tempVar));
+                weaponCardRef[i].cardButton.onClick.AddListener(() => OpenCardSettingPanel(weaponCardRef[cardIndex].cardSetting, cardIndex, true));
+                weaponCardRef[i].infoButton.onClick.AddListener(() => OpenCardInfo(true, cardIndex));
+                weaponCardRef[i].upgradeButton.onClick.AddListener(() => OpenCardInfo(true, cardIndex));
+                weaponCardRef[i].useButton.onClick.AddListener(() => ReadyToChangeEquippedCard(true, cardIndex));
             }
         }
         for (int i = 0; i < towerCardRef.Length; i++)
         {
-            int tempVar = i;
+            int cardIndex = i;
             if (towerCardRef[i].cardButton != null)
             {
                 towerCardRef[i].cardButton.onClick.RemoveAllListeners();
-                towerCardRef[i].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[tempVar].cardSetting, tempVar, false));
-                towerCardRef[i].infoButton.onClick.AddListener(() => OpenCardInfo(false, tempVar));
-                towerCardRef[i].upgradeButton.onClick.AddListener(() => OpenCardInfo(false, tempVar));
-                towerCardRef[i].useButton.onClick.AddListener(() => ReadyToChangeEquippedCard(false, tempVar));
+                towerCardRef[i].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[cardIndex].cardSetting, cardIndex, false));
+                towerCardRef[i].infoButton.onClick.AddListener(() => OpenCardInfo(false, cardIndex));
+                towerCardRef[i].upgradeButton.onClick.AddListener(() => OpenCardInfo(false, cardIndex));
+                towerCardRef[i].useButton.onClick.AddListener(() => ReadyToChangeEquippedCard(false, cardIndex));
             }
         }
     }
@@ -428,17 +428,17 @@ public class CardUpgradeManager : MonoBehaviour
             {
                 if (DataManager.Instance.selectedTowerNum[i] >= 0)
                 {
-                    int tempVal = i;
+                    int slotIndex = i;
                     towerCardRef[DataManager.Instance.selectedTowerNum[i]].cardButton.onClick.RemoveAllListeners();
-                    towerCardRef[DataManager.Instance.selectedTowerNum[i]].cardButton.onClick.AddListener(() => ChangeEquippedCard(false, tempVal, false));
+                    towerCardRef[DataManager.Instance.selectedTowerNum[i]].cardButton.onClick.AddListener(() => ChangeEquippedCard(false, slotIndex, false));
                     towerCardRef[DataManager.Instance.selectedTowerNum[i]].cardGameObject.GetComponent<Animator>().SetBool("Changable", true);
                 }
                 else if (DataManager.Instance.selectedTowerNum[i] < 0 && DataManager.Instance.towerEquipable[i] && emptyTowerCards[i] != null)
                 {
-                    int tempVal = i;
-                    Button tempButton = emptyTowerCards[i].GetComponentInChildren<Button>();
-                    tempButton.onClick.RemoveAllListeners();
-                    tempButton.onClick.AddListener(() => ChangeEquippedCard(false, tempVal, true));
+                    int slotIndex = i;
+                    Button emptySlotButton = emptyTowerCards[i].GetComponentInChildren<Button>();
+                    emptySlotButton.onClick.RemoveAllListeners();
+                    emptySlotButton.onClick.AddListener(() => ChangeEquippedCard(false, slotIndex, true));
                     emptyTowerCards[i].GetComponent<Animator>().SetBool("Changable", true);
                 }
             }
@@ -461,9 +461,9 @@ public class CardUpgradeManager : MonoBehaviour
 
         if (weapon)
         {
-            int tempVar = DataManager.Instance.selectedWeaponNum;
+            int previousWeaponNum = DataManager.Instance.selectedWeaponNum;
             weaponCardRef[DataManager.Instance.selectedWeaponNum].cardButton.onClick.RemoveAllListeners();
-            weaponCardRef[DataManager.Instance.selectedWeaponNum].cardButton.onClick.AddListener(() => OpenCardSettingPanel(weaponCardRef[tempVar].cardSetting, tempVar, true));
+            weaponCardRef[DataManager.Instance.selectedWeaponNum].cardButton.onClick.AddListener(() => OpenCardSettingPanel(weaponCardRef[previousWeaponNum].cardSetting, previousWeaponNum, true));
             weaponCardRef[DataManager.Instance.selectedWeaponNum].cardGameObject.transform.SetParent(weaponPanel);
             // prevSiblingIndex is the card's old position in its home panel, recorded by
             // OpenCardSettingPanel. It is reset to -1 right after.
@@ -500,9 +500,9 @@ public class CardUpgradeManager : MonoBehaviour
                 {
                     if (DataManager.Instance.selectedTowerNum[i] >= 0)
                     {
-                        int temp = DataManager.Instance.selectedTowerNum[i];
-                        towerCardRef[temp].cardButton.onClick.RemoveAllListeners();
-                        towerCardRef[temp].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[temp].cardSetting, temp, false));
+                        int towerNum = DataManager.Instance.selectedTowerNum[i];
+                        towerCardRef[towerNum].cardButton.onClick.RemoveAllListeners();
+                        towerCardRef[towerNum].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[towerNum].cardSetting, towerNum, false));
                     }
                 }
                 for (int i = 0; i < emptyTowerCards.Length; i++)
@@ -547,9 +547,9 @@ public class CardUpgradeManager : MonoBehaviour
                 {
                     if (DataManager.Instance.selectedTowerNum[i] >= 0)
                     {
-                        int temp = DataManager.Instance.selectedTowerNum[i];
-                        towerCardRef[temp].cardButton.onClick.RemoveAllListeners();
-                        towerCardRef[temp].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[temp].cardSetting, temp, false));
+                        int towerNum = DataManager.Instance.selectedTowerNum[i];
+                        towerCardRef[towerNum].cardButton.onClick.RemoveAllListeners();
+                        towerCardRef[towerNum].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[towerNum].cardSetting, towerNum, false));
                     }
                 }
                 // The empty placeholder for this slot is destroyed because the chosen card takes
@@ -703,10 +703,10 @@ public class CardUpgradeManager : MonoBehaviour
                 {
                     // Copies i so each locked placeholder opens the purchase panel for its own
                     // slot.
-                    int tempVal = i;
+                    int slotIndex = i;
                     lockedTowerCards[i] = Instantiate(towerCard_locked, equippedPanel);
                     lockedTowerCards[i].GetComponentInChildren<Button>().onClick.RemoveAllListeners();
-                    lockedTowerCards[i].GetComponentInChildren<Button>().onClick.AddListener(() => OpenUnlockSlotPurchasePanel(tempVal));
+                    lockedTowerCards[i].GetComponentInChildren<Button>().onClick.AddListener(() => OpenUnlockSlotPurchasePanel(slotIndex));
                 }
             }
         }
@@ -826,7 +826,7 @@ public class CardUpgradeManager : MonoBehaviour
             cardInfo_currentWeaponPossessCardText.text = string.Empty + DataManager.Instance.weaponCardCurrentPossessNumber[cardNumber] + "/" +
                 CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[cardNumber]];
             cardInfo_currentWeaponPossessCardGuage.fillAmount =
-                (float)DataManager.Instance.weaponCardCurrentPossessNumber[cardNumber] / (float)CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[cardNumber]];
+                (float)DataManager.Instance.weaponCardCurrentPossessNumber[cardNumber] / CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[cardNumber]];
             if (SaveAndLoad.languageNum == 1)
             {
                 for (int i = 0; i < cardInfo_statLines.Length; i++)
@@ -906,7 +906,7 @@ public class CardUpgradeManager : MonoBehaviour
             cardInfo_currentTowerPossessCardText.text = string.Empty + DataManager.Instance.towerCardCurrentPossessNumber[cardNumber] + "/" +
                 CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[cardNumber]];
             cardInfo_currentTowerPossessCardGuage.fillAmount =
-                (float)DataManager.Instance.towerCardCurrentPossessNumber[cardNumber] / (float)CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[cardNumber]];
+                (float)DataManager.Instance.towerCardCurrentPossessNumber[cardNumber] / CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[cardNumber]];
             if (SaveAndLoad.languageNum == 1)
             {
                 for (int i = 0; i < 3; i++)

@@ -122,8 +122,8 @@ public class SaveAndLoad : MonoBehaviour { // 그 어디서든 갖다 쓸 수 �
 			currentDate = UnbiasedTime.Instance.Now();
 			// The timestamp is kept as the decimal text of DateTime.ToBinary, which is a long, so
 			// it must be parsed back with Convert.ToInt64 before FromBinary.
-			long temp = Convert.ToInt64(ObscuredPrefs.GetString("sysString"));
-			DateTime oldDate = DateTime.FromBinary(temp);
+			long binaryDate = Convert.ToInt64(ObscuredPrefs.GetString("sysString"));
+			DateTime oldDate = DateTime.FromBinary(binaryDate);
 			difference = currentDate.Subtract(oldDate);
 			// Clamped at 0 so a clock that moved backwards never gives negative away time.
 			return Mathf.Max((float)difference.TotalSeconds, 0); // 현재 시간에서 - 시간을 마지막에 종료한 시간을 뺀 시간을 리턴함.
