@@ -286,10 +286,9 @@ public class BoxOpenManager : MonoBehaviour
             if (currentShowingCardCount == 0 && gemAppear)
             {
                 //보석 얻음
-                int gem = 0;
                 // Gem amount is drawn from 60% up to just under 140% of the box average, since the
                 // int upper bound is excluded.
-                gem = Random.Range((int)(getGemAverage[kindOfBoxNumber] * 0.6f), (int)(getGemAverage[kindOfBoxNumber] * 1.4f));
+                int gem = Random.Range((int)(getGemAverage[kindOfBoxNumber] * 0.6f), (int)(getGemAverage[kindOfBoxNumber] * 1.4f));
 
                 newIcon.SetActive(false);
                 weaponCardBGImageGB.SetActive(true);
@@ -319,63 +318,63 @@ public class BoxOpenManager : MonoBehaviour
                 // takes the next number from its queue in order.
                 if (whichCardWillBeShowArray[currentShowingCardCount])
                 {
-                    int temp = whichWeaponNumbers.Dequeue();
+                    int weaponNumber = whichWeaponNumbers.Dequeue();
 
-                    newIcon.SetActive(!DataManager.Instance.notNewWeaponcard[temp]);
+                    newIcon.SetActive(!DataManager.Instance.notNewWeaponcard[weaponNumber]);
 
                     weaponCardBGImageGB.SetActive(true);
                     towerCardBGImageGB.SetActive(false);
-                    weaponCardImage.sprite = CardInfoManager.Instance.weapons[temp].sprite;
+                    weaponCardImage.sprite = CardInfoManager.Instance.weapons[weaponNumber].sprite;
                     weaponCardImage.SetNativeSize();
 
                     getCardNumber.text = "X" + eachDropCardCount[currentShowingCardCount];
 
-                    DataManager.Instance.weaponCardCurrentPossessNumber[temp] += eachDropCardCount[currentShowingCardCount];
+                    DataManager.Instance.weaponCardCurrentPossessNumber[weaponNumber] += eachDropCardCount[currentShowingCardCount];
                     if (SaveAndLoad.languageNum == 1)
-                        cardTitleText.text = string.Empty + CardInfoManager.Instance.weapons[temp].title_kr;
+                        cardTitleText.text = CardInfoManager.Instance.weapons[weaponNumber].title_kr;
                     else
-                        cardTitleText.text = string.Empty + CardInfoManager.Instance.weapons[temp].title_en;
+                        cardTitleText.text = CardInfoManager.Instance.weapons[weaponNumber].title_en;
                     cardTitleText.color = green;
-                    cardCurrentLevelText.text = "LV." + (DataManager.Instance.weaponCardLevel[temp] + 1);
+                    cardCurrentLevelText.text = "LV." + (DataManager.Instance.weaponCardLevel[weaponNumber] + 1);
                     // Level index is 0-based for the table lookup and shown +1 to the player.
-                    cardCurrentPossessText.text = string.Empty + DataManager.Instance.weaponCardCurrentPossessNumber[temp] + "/" + CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[temp]];
+                    cardCurrentPossessText.text = string.Empty + DataManager.Instance.weaponCardCurrentPossessNumber[weaponNumber] + "/" + CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[weaponNumber]];
                     cardCurrentPossessGuage.fillAmount =
-                        (float)DataManager.Instance.weaponCardCurrentPossessNumber[temp] / CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[temp]];
+                        (float)DataManager.Instance.weaponCardCurrentPossessNumber[weaponNumber] / CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[weaponNumber]];
 
                     cardCurrentPossessGuageBG.sprite = weaponPossessGuageBGSprite;
                     cardCurrentPossessGuage.sprite = weaponPossessGuageFGSprite;
 
-                    cardUpgradeManager.AddCard(temp, ref cardUpgradeManager.weaponCardRef);
+                    cardUpgradeManager.AddCard(weaponNumber, ref cardUpgradeManager.weaponCardRef);
                 }
                 else
                 {
-                    int temp = whichTowerNumbers.Dequeue();
+                    int towerNumber = whichTowerNumbers.Dequeue();
 
-                    newIcon.SetActive(!DataManager.Instance.notNewTowercard[temp]);
+                    newIcon.SetActive(!DataManager.Instance.notNewTowercard[towerNumber]);
 
                     weaponCardBGImageGB.SetActive(false);
                     towerCardBGImageGB.SetActive(true);
-                    towerCardImage.sprite = CardInfoManager.Instance.towers[temp].sprite;
+                    towerCardImage.sprite = CardInfoManager.Instance.towers[towerNumber].sprite;
                     towerCardImage.SetNativeSize();
 
                     getCardNumber.text = "X" + eachDropCardCount[currentShowingCardCount];
 
-                    DataManager.Instance.towerCardCurrentPossessNumber[temp] += eachDropCardCount[currentShowingCardCount];
+                    DataManager.Instance.towerCardCurrentPossessNumber[towerNumber] += eachDropCardCount[currentShowingCardCount];
                     if (SaveAndLoad.languageNum == 1)
-                        cardTitleText.text = string.Empty + CardInfoManager.Instance.towers[temp].title_kr;
+                        cardTitleText.text = CardInfoManager.Instance.towers[towerNumber].title_kr;
                     else
-                        cardTitleText.text = string.Empty + CardInfoManager.Instance.towers[temp].title_en;
+                        cardTitleText.text = CardInfoManager.Instance.towers[towerNumber].title_en;
                     cardTitleText.color = purple;
-                    cardCurrentLevelText.text = "LV." + (DataManager.Instance.towerCardLevel[temp] + 1);
-                    cardCurrentPossessText.text = string.Empty + DataManager.Instance.towerCardCurrentPossessNumber[temp] + "/" +
-                        CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[temp]];
+                    cardCurrentLevelText.text = "LV." + (DataManager.Instance.towerCardLevel[towerNumber] + 1);
+                    cardCurrentPossessText.text = string.Empty + DataManager.Instance.towerCardCurrentPossessNumber[towerNumber] + "/" +
+                        CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[towerNumber]];
                     cardCurrentPossessGuage.fillAmount =
-                        (float)DataManager.Instance.towerCardCurrentPossessNumber[temp] / CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[temp]];
+                        (float)DataManager.Instance.towerCardCurrentPossessNumber[towerNumber] / CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[towerNumber]];
 
                     cardCurrentPossessGuageBG.sprite = towerPossessGuageBGSprite;
                     cardCurrentPossessGuage.sprite = towerPossessGuageFGSprite;
 
-                    cardUpgradeManager.AddCard(temp, ref cardUpgradeManager.towerCardRef);
+                    cardUpgradeManager.AddCard(towerNumber, ref cardUpgradeManager.towerCardRef);
                 }
             }
 
@@ -421,8 +420,8 @@ public class BoxOpenManager : MonoBehaviour
     //카드 모두 열어준거 보여주는 페이지 -> 다시 상자 누르기에 저장됨
     void SaveCardInfo(GameObject info)
     {
-        GameObject obj = Instantiate(info, resultCardContent);
-        resultCards.Enqueue(obj);
+        GameObject resultCard = Instantiate(info, resultCardContent);
+        resultCards.Enqueue(resultCard);
     }
 
     //범위내에서 겹치지 않는 count개의 난수 생성
@@ -430,16 +429,16 @@ public class BoxOpenManager : MonoBehaviour
     {
         // Cleared first so numbers from the previous box are not reused.
         differentNumbers.Clear();
-        int temp = 0;
+        int randomNumber = 0;
         for (int i = 0; i < count; i++)
         {
-            temp = Random.Range(minRange, maxRange);
+            randomNumber = Random.Range(minRange, maxRange);
             // Rerolls until the number is new, so count must not exceed maxRange - minRange.
-            while (differentNumbers.Contains(temp))
+            while (differentNumbers.Contains(randomNumber))
             {
-                temp = Random.Range(minRange, maxRange);
+                randomNumber = Random.Range(minRange, maxRange);
             }
-            differentNumbers.Enqueue(temp);
+            differentNumbers.Enqueue(randomNumber);
         }
     }
 

@@ -117,7 +117,7 @@ public class CardManager : MonoBehaviour
         {
             // Copied per iteration so each button's lambda captures its own card, not the loop
             // variable.
-            int cardInt = selectedCardNumber[i];
+            int cardNumber = selectedCardNumber[i];
             if (SaveAndLoad.languageNum == 1) // 한글
             {
                 cardList[i].cardTitleText.text = "" + cardProperty[selectedCardNumber[i]].korTitle;
@@ -142,7 +142,7 @@ public class CardManager : MonoBehaviour
             // Buttons are reused across offers, so old listeners must be cleared before adding the
             // new one.
             cardList[i].cardButton.onClick.RemoveAllListeners();
-            cardList[i].cardButton.onClick.AddListener(() => SelectCardAndApplyAbility(cardInt));
+            cardList[i].cardButton.onClick.AddListener(() => SelectCardAndApplyAbility(cardNumber));
             // Kept disabled until CardButtonEnable runs, so no card can be picked early.
             cardList[i].cardButton.enabled = false;
         }
@@ -158,9 +158,9 @@ public class CardManager : MonoBehaviour
     /// <summary>
     /// Buttons are disabled straight after the pick so a second click cannot apply another card.
     /// </summary>
-    void SelectCardAndApplyAbility(int num)
+    void SelectCardAndApplyAbility(int cardNumber)
     {
-        ApplyCardAbility(num);
+        ApplyCardAbility(cardNumber);
         cardPanelAnimator.SetBool("Close", true);
         for (int i = 0; i < cardList.Length; i++)
         {
@@ -356,10 +356,10 @@ public class CardManager : MonoBehaviour
         nuclearWeaponParticle.SetActive(false);
     }
 
-    IEnumerator DeactiveObject(GameObject gb, float duration)
+    IEnumerator DeactiveObject(GameObject targetObject, float duration)
     {
         yield return new WaitForSeconds(duration);
-        gb.SetActive(false);
+        targetObject.SetActive(false);
     }
 
     public void SetSatelliteSize()
