@@ -297,9 +297,9 @@ public class MainManager : MonoBehaviour
             // Unity reports load progress up to 0.9 before activation, so divide by 0.9 to fill
             // the bar. With 10 gauge pieces and progress 0.45 → 0.5, 5 pieces are lit.
             float progress = Mathf.Clamp01(operation.progress / 0.9f);
-            int num = (int)((float)loadingGuage.Length * progress);
+            int litPieces = (int)(loadingGuage.Length * progress);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < litPieces; i++)
             {
                 loadingGuage[i].SetActive(true);
             }
@@ -468,7 +468,7 @@ public class MainManager : MonoBehaviour
         GPGSManager.Instance.PostRankScoreToLeaderBoard();
     }
 
-    void ChangeMainShopButtonState(int num)
+    void ChangeMainShopButtonState(int tabIndex)
     {
         // Assumes the three button arrays have the same length and at least three entries.
         for (int i = 0; i < shopButtonBGImage.Length; i++)
@@ -478,22 +478,22 @@ public class MainManager : MonoBehaviour
             shopText[i].color = shopUnclickedColor;
         }
 
-        switch (num)
+        switch (tabIndex)
         {
             case 0:
-                shopButtonBGImage[num].sprite = shopClickedButtonBGImage;
-                shopButtonImage[num].sprite = shopClickedButtonImage[num];
-                shopText[num].color = shopClickedColor;
+                shopButtonBGImage[tabIndex].sprite = shopClickedButtonBGImage;
+                shopButtonImage[tabIndex].sprite = shopClickedButtonImage[tabIndex];
+                shopText[tabIndex].color = shopClickedColor;
                 break;
             case 1:
-                shopButtonBGImage[num].sprite = shopClickedButtonBGImage;
-                shopButtonImage[num].sprite = shopClickedButtonImage[num];
-                shopText[num].color = shopClickedColor;
+                shopButtonBGImage[tabIndex].sprite = shopClickedButtonBGImage;
+                shopButtonImage[tabIndex].sprite = shopClickedButtonImage[tabIndex];
+                shopText[tabIndex].color = shopClickedColor;
                 break;
             case 2:
-                shopButtonBGImage[num].sprite = shopClickedButtonBGImage;
-                shopButtonImage[num].sprite = shopClickedButtonImage[num];
-                shopText[num].color = shopClickedColor;
+                shopButtonBGImage[tabIndex].sprite = shopClickedButtonBGImage;
+                shopButtonImage[tabIndex].sprite = shopClickedButtonImage[tabIndex];
+                shopText[tabIndex].color = shopClickedColor;
                 break;
         }
     }

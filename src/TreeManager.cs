@@ -189,13 +189,14 @@ public class TreeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Cursor for the next gold to show: j is the root, k the branch, q the gold index, and temp
-    /// alternates the extra gold on branch 0. It is kept across calls and reset only by a harvest.
+    /// Cursor for the next gold to show: j is the root, k the branch, q the gold index, and
+    /// extraGoldCount alternates the extra gold on branch 0. It is kept across calls and reset only
+    /// by a harvest.
     /// </summary>
     private int j = 0;
     private int k = 0;
     private int q = 0;
-    private int temp = 0;
+    private int extraGoldCount = 0;
 
     private int prevHowManyGoldHaveToCreate = 0;
     private int currentHowManyGoldHaveToCreate = 0;
@@ -251,7 +252,7 @@ public class TreeManager : MonoBehaviour
     private void SetHarvestGuageAndText()
     {
         harvestFGImage.fillAmount = DataManager.Instance.treeFlourishedAmount / 1;
-        harvestText.text = string.Empty + currentHarvestableGoldAmount.ToString() + "/" + maxHarvestableGoldAmount.ToString();
+        harvestText.text = currentHarvestableGoldAmount.ToString() + "/" + maxHarvestableGoldAmount.ToString();
     }
 
     private void CheckAndCreateTreeGold()
@@ -317,11 +318,11 @@ public class TreeManager : MonoBehaviour
                     {
                         // On branch 0 of root 0, every other step also shows golds[q + 8], so that
                         // branch must hold at least q + 9 golds.
-                        if (j == 0 && temp == 0)
+                        if (j == 0 && extraGoldCount == 0)
                         {
                             roots[j].branches[k].golds[q + 8].SetActive(true);
                             floushiedGoldSets.Add(roots[j].branches[k].golds[q + 8]);
-                            temp++;
+                            extraGoldCount++;
                         }
                         else
                         {
@@ -340,7 +341,7 @@ public class TreeManager : MonoBehaviour
                                 j = 0;
                             }
 
-                            temp = 0;
+                            extraGoldCount = 0;
                         }
                     }
                 }
@@ -421,7 +422,7 @@ public class TreeManager : MonoBehaviour
         j = 0;
         k = 0;
         q = 0;
-        temp = 0;
+        extraGoldCount = 0;
 
         prevHowManyGoldHaveToCreate = 0;
         currentHowManyGoldHaveToCreate = 0;

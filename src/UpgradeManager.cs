@@ -53,11 +53,11 @@ public class UpgradeManager : MonoBehaviour
         InitInstantiatePlanetWorker();
     }
 
-    private Lanvabex.Money CalculateCurrentUpgradePrice(int num)
+    private Lanvabex.Money CalculateCurrentUpgradePrice(int upgradeIndex)
     {
         // Example: basicPrice 100, ratio 0.5, level 10 gives 100 + 10^1.1 (about 12.59) * 0.5 *
         // 100, about 729.5. Level 0 costs basicPrice.
-        return upgradePro[num].basicPrice + Mathf.Pow(DataManager.Instance.upgradeLevel[num], 1.1f) * upgradePro[num].increasePriceRatio * upgradePro[num].basicPrice;
+        return upgradePro[upgradeIndex].basicPrice + Mathf.Pow(DataManager.Instance.upgradeLevel[upgradeIndex], 1.1f) * upgradePro[upgradeIndex].increasePriceRatio * upgradePro[upgradeIndex].basicPrice;
     }
 
     private void InitCalculateCurrentUpgradePrice()
@@ -84,7 +84,7 @@ public class UpgradeManager : MonoBehaviour
                 // At maxLevel, the price is replaced by "MAX".
                 if (upgradePro[i].maxLevel > DataManager.Instance.upgradeLevel[i])
                 {
-                    upgradeList[i].priceText.text = string.Empty + upgradePro[i].currentPrice.ToString();
+                    upgradeList[i].priceText.text = upgradePro[i].currentPrice.ToString();
                 }
                 else upgradeList[i].priceText.text = "MAX";
             }
@@ -96,7 +96,7 @@ public class UpgradeManager : MonoBehaviour
                 upgradeList[i].titleText.text = "LV." + DataManager.Instance.upgradeLevel[i] + " " + upgradePro[i].engTitle;
                 if (upgradePro[i].maxLevel > DataManager.Instance.upgradeLevel[i])
                 {
-                    upgradeList[i].priceText.text = string.Empty + upgradePro[i].currentPrice.ToString();
+                    upgradeList[i].priceText.text = upgradePro[i].currentPrice.ToString();
                 }
                 else upgradeList[i].priceText.text = "MAX";
             }
