@@ -120,13 +120,13 @@ public class CardManager : MonoBehaviour
             int cardNumber = selectedCardNumber[i];
             if (SaveAndLoad.languageNum == 1) // 한글
             {
-                cardList[i].cardTitleText.text = "" + cardProperty[selectedCardNumber[i]].korTitle;
-                cardList[i].cardExplanationText.text = "" + cardProperty[selectedCardNumber[i]].korExplanation;
+                cardList[i].cardTitleText.text = cardProperty[selectedCardNumber[i]].korTitle;
+                cardList[i].cardExplanationText.text = cardProperty[selectedCardNumber[i]].korExplanation;
             }
             else
             {
-                cardList[i].cardTitleText.text = "" + cardProperty[selectedCardNumber[i]].engTitle;
-                cardList[i].cardExplanationText.text = "" + cardProperty[selectedCardNumber[i]].engExplanation;
+                cardList[i].cardTitleText.text = cardProperty[selectedCardNumber[i]].engTitle;
+                cardList[i].cardExplanationText.text = cardProperty[selectedCardNumber[i]].engExplanation;
             }
             cardList[i].cardIconImage.sprite = cardProperty[selectedCardNumber[i]].cardSprite;
             // Indices 31 and up are instant-effect cards and show no level.

@@ -1617,7 +1617,7 @@ public class GameManager : MonoBehaviour
 
     private float continueTimer = 0;
 
-    void SetHoursAndMinutes(float restTime)
+    void SetMinutesAndSeconds(float restTime)
     {
         // Only minutes and seconds within the hour are kept, so 125 s shows as 2:05.
         minutes = ((int)restTime % 3600) / 60;
@@ -1626,7 +1626,7 @@ public class GameManager : MonoBehaviour
 
     public void ChangeContinueTimeText()
     {
-        SetHoursAndMinutes(continueTimer);
+        SetMinutesAndSeconds(continueTimer);
         continueTimerText.text = "+ " + minutes + ":" + seconds.ToString("D2");
     }
 

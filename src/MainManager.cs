@@ -352,7 +352,7 @@ public class MainManager : MonoBehaviour
     {
         if (DataManager.Instance.adsLeftTime > 0f)
         {
-            SetHoursAndMinutes(DataManager.Instance.adsLeftTime);
+            SetMinutesAndSeconds(DataManager.Instance.adsLeftTime);
             gemAdsTimerText.text = "" + minutes + ":" + seconds.ToString("D2");
             gemAdsTimerText.enabled = true;
             gemAdsFreeText.enabled = false;
@@ -366,7 +366,7 @@ public class MainManager : MonoBehaviour
         }
     }
 
-    void SetHoursAndMinutes(float restTime)
+    void SetMinutesAndSeconds(float restTime)
     {
         // Hours are dropped: 3725 s shows as 2:05; the cooldown is expected to stay under an hour.
         minutes = ((int)restTime % 3600) / 60;
