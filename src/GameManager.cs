@@ -79,7 +79,7 @@ public class GameManager : MonoBehaviour
     private PlayerWeapon[] weapons;
     private Tower[] towers;
 
-    public Money currentStageGetMoney = (Money)0;
+    public Money currentStageGetMoney = 0;
     public int getBoxFromThisStage;
 
     public Text currentStageText;
@@ -878,7 +878,7 @@ public class GameManager : MonoBehaviour
         DataManager.Instance.currentGold += currentStageGetMoney;
         DataManager.Instance.currentPossessRainbowBoxNumber += getBoxFromThisStage;
 
-        currentStageGetMoney = (Money)0;
+        currentStageGetMoney = 0;
         getBoxFromThisStage = 0;
 
         continueActivated = true;
@@ -934,7 +934,7 @@ public class GameManager : MonoBehaviour
         DataManager.Instance.currentGold += currentStageGetMoney;
         DataManager.Instance.currentPossessRainbowBoxNumber += getBoxFromThisStage;
 
-        currentStageGetMoney = (Money)0;
+        currentStageGetMoney = 0;
         getBoxFromThisStage = 0;
 
         SaveAndLoad.Instance.SaveData();

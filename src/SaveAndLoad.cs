@@ -237,7 +237,7 @@ public class SaveAndLoad : MonoBehaviour { // 그 어디서든 갖다 쓸 수 �
 			}
 			// 기존 ver1 데이터 불러오기
 			// 기존 옵션 설정
-			DataManager.Instance.currentGold = (Lanvabex.Money)ObscuredPrefs.GetString("0");
+			DataManager.Instance.currentGold = ObscuredPrefs.GetString("0");
 			DataManager.Instance.currentGem = ObscuredPrefs.GetInt("1");
 			DataManager.Instance.currentStage = ObscuredPrefs.GetInt("2");
 			DataManager.Instance.selectedWeaponNum = ObscuredPrefs.GetInt("3");
@@ -318,7 +318,7 @@ public class SaveAndLoad : MonoBehaviour { // 그 어디서든 갖다 쓸 수 �
 
 			// 기존 데이터 불러오기
 			// 기존 옵션 설정
-			DataManager.Instance.currentGold = (Lanvabex.Money)data[0];
+			DataManager.Instance.currentGold = data[0];
 			DataManager.Instance.currentGem = int.Parse(data[1]);
 			DataManager.Instance.currentStage = int.Parse(data[2]);
 			DataManager.Instance.selectedWeaponNum = int.Parse(data[3]);
