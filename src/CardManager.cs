@@ -169,48 +169,48 @@ public class CardManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Also callable directly. Every case, including instant ones, raises currentCardLevel for num.
+    /// Also callable directly. Every case, including instant ones, raises currentCardLevel for cardNumber.
     /// </summary>
-    public void ApplyCardAbility(int num)
+    public void ApplyCardAbility(int cardNumber)
     {
-        switch (num)
+        switch (cardNumber)
         {
             // 기본 능력
             case 0:
                 // Max HP is read before and after the bonus so the base heals by exactly the gain.
                 // Reordering would lose that difference.
                 float oldMaxHp = gameManager.GetFinalBaseMaxHP();
-                card_increaseBaseHP += cardProperty[num].increaseAmount;  // 기본 HP 증가
+                card_increaseBaseHP += cardProperty[cardNumber].increaseAmount;  // 기본 HP 증가
                 float newMaxHp = gameManager.GetFinalBaseMaxHP();
 
                 gameManager.GetBaseHP(newMaxHp - oldMaxHp);
                 break;
             case 1:
-                card_increaseBaseDP += cardProperty[num].increaseAmount;
+                card_increaseBaseDP += cardProperty[cardNumber].increaseAmount;
                 break;
             case 2:
-                card_baseRegeneration += cardProperty[num].increaseAmount;
+                card_baseRegeneration += cardProperty[cardNumber].increaseAmount;
                 break;
             // 타워 강화
             case 3:
-                card_upgradeAttackTower += cardProperty[num].increaseAmount;
+                card_upgradeAttackTower += cardProperty[cardNumber].increaseAmount;
                 break;
             case 4:
-                card_upgradeDefenseTower += cardProperty[num].increaseAmount;
+                card_upgradeDefenseTower += cardProperty[cardNumber].increaseAmount;
                 gameManager.SumDefenseTowerAbility();
                 break;
             case 5:
-                card_towerSkillCoolTimeReduce += cardProperty[num].increaseAmount;
+                card_towerSkillCoolTimeReduce += cardProperty[cardNumber].increaseAmount;
                 break;
             // 무기 강화
             case 6:
-                card_upgradeWeaponDamage += cardProperty[num].increaseAmount;
+                card_upgradeWeaponDamage += cardProperty[cardNumber].increaseAmount;
                 break;
             case 7:
-                card_upgradeWeaponAttackSpeed += cardProperty[num].increaseAmount;
+                card_upgradeWeaponAttackSpeed += cardProperty[cardNumber].increaseAmount;
                 break;
             case 8:
-                card_upgradeReloadSpeed += cardProperty[num].increaseAmount;
+                card_upgradeReloadSpeed += cardProperty[cardNumber].increaseAmount;
                 break;
             case 9:
                 // This card adds two bullets.
@@ -218,28 +218,28 @@ public class CardManager : MonoBehaviour
                 gameManager.AddBullet();
                 break;
             case 10:
-                card_weaponBulletSpeedUp += cardProperty[num].increaseAmount;
+                card_weaponBulletSpeedUp += cardProperty[cardNumber].increaseAmount;
                 break;
             case 11:
-                card_weaponBulletSizeUp += cardProperty[num].increaseAmount;
+                card_weaponBulletSizeUp += cardProperty[cardNumber].increaseAmount;
                 break;
             case 12:
-                card_weaponBulletAddSlow += cardProperty[num].increaseAmount;
+                card_weaponBulletAddSlow += cardProperty[cardNumber].increaseAmount;
                 break;
             case 13:
-                card_weaponBulletAddKnockback += cardProperty[num].increaseAmount;
+                card_weaponBulletAddKnockback += cardProperty[cardNumber].increaseAmount;
                 break;
             case 14:
                 card_weaponBulletAddOneMore = true;
                 break;
             case 15:
-                card_weaponBulletAddInstantDeathFunction += cardProperty[num].increaseAmount;
+                card_weaponBulletAddInstantDeathFunction += cardProperty[cardNumber].increaseAmount;
                 break;
             case 16:
-                card_weaponCriticalProbabilityUp += cardProperty[num].increaseAmount;
+                card_weaponCriticalProbabilityUp += cardProperty[cardNumber].increaseAmount;
                 break;
             case 17:
-                card_weaponDamageUpWhenBaseHpLow += cardProperty[num].increaseAmount;
+                card_weaponDamageUpWhenBaseHpLow += cardProperty[cardNumber].increaseAmount;
                 break;
             // 위성봇
             case 18:
@@ -277,26 +277,26 @@ public class CardManager : MonoBehaviour
                 break;
             // 특수
             case 26:
-                card_enemyMoveSlow += cardProperty[num].increaseAmount;
+                card_enemyMoveSlow += cardProperty[cardNumber].increaseAmount;
                 break;
             case 27:
-                card_getGoldIncrease += cardProperty[num].increaseAmount;
+                card_getGoldIncrease += cardProperty[cardNumber].increaseAmount;
                 break;
             case 28:
-                card_getExpIncrease += cardProperty[num].increaseAmount;
+                card_getExpIncrease += cardProperty[cardNumber].increaseAmount;
                 break;
             case 29:
-                card_getBoxIncrease += cardProperty[num].increaseAmount;
+                card_getBoxIncrease += cardProperty[cardNumber].increaseAmount;
                 break;
             case 30:
-                card_satelliteSizeUp += cardProperty[num].increaseAmount;
+                card_satelliteSizeUp += cardProperty[cardNumber].increaseAmount;
                 // Rescales satellites already in the scene to the new total.
                 SetSatelliteSize();
                 break;
             // 즉발
             case 31:
                 // Heals a fraction of the final max HP, e.g. 0.3 × 1000 = 300.
-                gameManager.currentBaseHp += (cardProperty[num].increaseAmount * gameManager.GetFinalBaseMaxHP());
+                gameManager.currentBaseHp += (cardProperty[cardNumber].increaseAmount * gameManager.GetFinalBaseMaxHP());
                 SoundManager.Instance.Skill_HealSound();
                 recoverParticle.SetActive(true);
                 StartCoroutine(DeactiveObject(recoverParticle, 3.0f));
@@ -306,7 +306,7 @@ public class CardManager : MonoBehaviour
                 StartCoroutine(UseNuclearWeapon());
                 break;
             case 33:
-                BecomeInstantlyInvincible(cardProperty[num].increaseAmount);
+                BecomeInstantlyInvincible(cardProperty[cardNumber].increaseAmount);
                 break;
             case 34:
                 SoundManager.Instance.OneBombingSound();
@@ -330,7 +330,7 @@ public class CardManager : MonoBehaviour
                 break;
         }
         // Counts the pick after the effect. SetNewCard relies on this for the maxLevel check.
-        currentCardLevel[num]++;
+        currentCardLevel[cardNumber]++;
         SoundManager.Instance.ClickSound();
     }
 
